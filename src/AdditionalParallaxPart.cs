@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class AdditionalParallaxPart : MonoBehaviour
+{
+	private Transform _transform;
+
+	public Background AttachedTo;
+
+	public Vector2 SpeedMod;
+
+	public bool Movable;
+
+	private void Start()
+	{
+		_transform = base.transform;
+	}
+
+	public void Move()
+	{
+		// Z stays zero; SpeedMod (0.5, 0) follows half the camera's horizontal shift only.
+		Vector3 vector = new Vector3(AttachedTo.CameraDelta.x * SpeedMod.x, AttachedTo.CameraDelta.y * SpeedMod.y);
+		_transform.position += vector;
+	}
+
+	private void OnBecameVisible()
+	{
+		Movable = true;
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Experimental.UIElements;
+
+[RequireComponent(typeof(Button))]
+public class UICustomButton : MonoBehaviour ,IPointerEnterHandler
+{
+
+	void Start () {
+		
+	}
+
+    /// <summary>
+    /// Implements the interface with an empty handler, so hovering does nothing.
+    /// </summary>
+    public void OnPointerEnter(PointerEventData data)
+    {
+    }
+}
