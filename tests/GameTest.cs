@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts a fresh world with its own save folder and the example's scenes registered,
+/// as the program does at its start.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string SaveFolder;
+
+    protected GameTest()
+    {
+        SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = SaveFolder;
+        Engine.Reset();
+        Scenes.Register();
+    }
+
+    public virtual void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(SaveFolder))
+        {
+            Directory.Delete(SaveFolder, true);
+        }
+    }
+
+    /// <summary>Loads the main menu as the program's start does and runs its first frame.</summary>
+    protected void StartProgram()
+    {
+        SceneManager.LoadScene(Scenes.MainMenu);
+        Engine.RunFrame();
+    }
+
+    /// <summary>A later run of the program: the world is cleared and the saves read again.</summary>
+    protected void RestartProgram()
+    {
+        Engine.Shutdown();
+        Engine.Reset();
+        Scenes.Register();
+        StartProgram();
+    }
+
+    protected static void Frames(int count)
+    {
+        Engine.Step(count);
+    }
+
+    protected static string ActiveScene
+    {
+        get { return SceneManager.GetActiveScene().path; }
+    }
+
+    protected static void NoExceptions()
+    {
+        Assert.Empty(Engine.Exceptions);
+    }
+}
