@@ -29,8 +29,8 @@ public class Background : MonoBehaviour
 
   private void Start()
   {
-    // Falls back to a size of 5 when no CameraFollow is attached to this object.
-    MaxCameraSize = GetComponent<CameraFollow>() == null ? 5 : GetComponent<CameraFollow>().MaxCameraSize;
+    // Falls back to a size of 5 when no CameraFollowSquare is attached to this object.
+    MaxCameraSize = GetComponent<CameraFollowSquare>() == null ? 5 : GetComponent<CameraFollowSquare>().MaxCameraSize;
     _parallaxParts = new List<AdditionalParallaxPart>();
     foreach (ParallaxObject parallaxObject in AdditionalParallaxes)
     {

@@ -472,6 +472,22 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
 
     private MotionBlur _blur;
 
+    /// <summary>
+    /// Stops following for a moment, as the older player controller asks after a hit.
+    /// </summary>
+    public void BlockFollowingOnTime()
+    {
+        StopCoroutine("BlockFollowing");
+        StartCoroutine("BlockFollowing");
+    }
+
+    private IEnumerator BlockFollowing()
+    {
+        MovementBlocked = true;
+        yield return new WaitForSeconds(0.3f);
+        MovementBlocked = false;
+    }
+
     public void ShakeOnNpcHit()
     {
         

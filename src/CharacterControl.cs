@@ -277,7 +277,7 @@ public class CharacterControl : MonoBehaviour {
         if (Lives > 0) {
         StopCoroutine("DamageMovement");
         StartCoroutine("DamageMovement", 0.3f);
-        CameraFollow.Instance.BlockFollowingOnTime();
+        CameraFollowSquare.Instance.BlockFollowingOnTime();
         _animation.SetAction(MoveType.DamageRecieve, 0, 0);
         }
 

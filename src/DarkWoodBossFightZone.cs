@@ -104,7 +104,7 @@ public class DarkWoodBossFightZone : MonoBehaviour
     IEnumerator Shaker()
     {
         yield return new WaitForSeconds(0f);
-        CameraFollowSquare.Instance.ShakeCamera(1.5f,2f);
+        CameraFollowSquare.Instance.ShakeCamera(1.5f,2f,false,0f);
     }
 
     IEnumerator Enabling()

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Assets.Scripts.Common;
 
 using UnityEngine.EventSystems;
 

@@ -1,7 +1,6 @@
 using Assets.Scripts.CharacterControlling;
 using Assets.Scripts.NPC;
 using UnityEngine;
-using UnityEngine.Experimental.PlayerLoop;
 
 public class PlatformAdditional : MonoBehaviour
 {

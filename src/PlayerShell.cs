@@ -37,7 +37,7 @@ public class PlayerShell : MonoBehaviour
             {
                 // Only enemies take damage; any other NPC type gets the shield hit effect and no
                 // damage.
-                if (npc.Type==NpcType.Enemy)
+                if (npc.Type!=NPCtype.Person)
                 {
                     // The hit effect is placed at z = -3.
                     GameObject obj = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),

@@ -46,7 +46,7 @@ public class UIController : MonoBehaviour
         // CurrentChapter is 1-based, so chapter 1 maps to ChapterNames[0]; a value outside 1 to 7
         // throws.
         ChapterText.text = LocalizationManager.GetLocalizedText(ChapterNames[InfoLoadManager.Instance.CurrentChapter-1]);
-        if(LocalizationManager.currentLanguage == SystemLanguage.Russian)
+        if(LocalizationManager.currentLanguage == LocalizationManager.Languages.English)
         {
             ChapterText.font = Resources.Load("Fonts/JOINTBYPIZZADUDE") as Font;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Gondola2D.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -35,7 +35,7 @@ namespace GARNOVO.SpriteLighting
             goTransform.position = originalRenderer.transform.position;
 
             if(originalRenderer.transform.GetComponent<Assets.Scripts.NPC.NPC>() != null) {
-            if (originalRenderer.transform.GetComponent<Assets.Scripts.NPC.NPC>().Type == NPCType.Person) {
+            if (originalRenderer.transform.GetComponent<Assets.Scripts.NPC.NPC>().Type == NPCtype.Person) {
                     // People with a BoxCollider2D place the copy 48% of the renderer height below
                     // the pivot, so a height of 2 gives -0.96. Other NPC kinds use a fixed -1.3.
                     goTransform.localPosition = transform.GetComponent<BoxCollider2D>() != null ?
@@ -83,7 +83,7 @@ namespace GARNOVO.SpriteLighting
             if (_controller != null) {
                 // While climbing, the copy is mirrored and shifted by pose. Angles beyond ±5 get
                 // their own offsets.
-                if (_controller.CurrentAnimation.Equals(CharacterAnimation.AnimationStates.Climb)) {
+                if (_controller.CurrentAnimation.Equals(Assets.Scripts.Enums.Animations.Climb)) {
                     mimicRenderer.flipX = true;
                     // eulerAngles sets world rotation, so the copy tilts against the slope
                     // whatever the parent's rotation.

@@ -62,6 +62,15 @@ namespace UnityEngine
         internal virtual void EngineUpdate()
         {
         }
+
+        /// <summary>Engine components hear here that they were switched on or off.</summary>
+        internal virtual void EngineEnable()
+        {
+        }
+
+        internal virtual void EngineDisable()
+        {
+        }
     }
 
     public class Behaviour : Component

@@ -229,6 +229,8 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.Reload();
             Physics2D.ResetWorld();
+            Caching.ClearCache();
+            Social.AchievementsUIShown = 0;
             Random.InitState(12345);
         }
 
@@ -308,6 +310,7 @@ namespace UnityEngine
                 if (shouldBeEnabled && !c.enabledNow)
                 {
                     c.enabledNow = true;
+                    c.EngineEnable();
                     if (behaviour != null)
                     {
                         Messages.Send(behaviour, "OnEnable");
@@ -320,6 +323,7 @@ namespace UnityEngine
                 else if (!shouldBeEnabled && c.enabledNow)
                 {
                     c.enabledNow = false;
+                    c.EngineDisable();
                     if (behaviour != null)
                     {
                         Messages.Send(behaviour, "OnDisable");
@@ -481,6 +485,7 @@ namespace UnityEngine
                 if (c.enabledNow)
                 {
                     c.enabledNow = false;
+                    c.EngineDisable();
                     if (c is MonoBehaviour b)
                     {
                         Messages.Send(b, "OnDisable");
@@ -515,6 +520,7 @@ namespace UnityEngine
             if (c.enabledNow)
             {
                 c.enabledNow = false;
+                c.EngineDisable();
                 if (c is MonoBehaviour disabled)
                 {
                     Messages.Send(disabled, "OnDisable");

@@ -91,12 +91,29 @@ namespace UnityEngine
             components.Add(component);
         }
 
-        internal void SetTransform(Transform replacement)
+        /// <summary>As Unity does when a RectTransform is added: the new transform takes the old
+        /// one's place, values, parent and children.</summary>
+        private void ReplaceTransform(Transform replacement)
         {
-            int index = components.IndexOf(_transform);
-            components[index] = replacement;
+            Transform old = _transform;
+            replacement.localPosition = old.localPosition;
+            replacement.localRotation = old.localRotation;
+            replacement.localScale = old.localScale;
+            replacement.parentTransform = old.parentTransform;
+            if (old.parentTransform != null)
+            {
+                int sibling = old.parentTransform.children.IndexOf(old);
+                old.parentTransform.children[sibling] = replacement;
+            }
+            foreach (Transform child in old.children)
+            {
+                child.parentTransform = replacement;
+                replacement.children.Add(child);
+            }
+            components[components.IndexOf(old)] = replacement;
             replacement.owner = this;
             _transform = replacement;
+            old.destroyed = true;
         }
 
         public T AddComponent<T>() where T : Component
@@ -108,6 +125,10 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
+                if (!componentType.IsInstanceOfType(_transform))
+                {
+                    ReplaceTransform((Transform)Activator.CreateInstance(componentType));
+                }
                 return _transform;
             }
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -118,6 +139,7 @@ namespace UnityEngine
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType);
+            Cloner.FillSerializedDefaults(component);
             AttachComponent(component);
             Engine.Register(component);
             Engine.Reconcile(this);

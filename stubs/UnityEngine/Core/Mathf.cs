@@ -69,6 +69,17 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
+        /// <summary>The shortest difference between two angles in degrees.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta < 0)
+            {
+                delta += 360f;
+            }
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         public static bool Approximately(float a, float b)
         {
             return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);

@@ -63,8 +63,8 @@ namespace Assets.Scripts.CharacterControlling
                 if (_isMoving)
                 {
                     _isMoving = false;
-                    _character.SoundLoopEvent("Pushing", false);
-                    _character.SoundLoopEvent(GetBoxPushingNameSound(), false);
+                    _character.SoundLoopEvent.Invoke("Pushing", false);
+                    _character.SoundLoopEvent.Invoke(GetBoxPushingNameSound(), false);
                 }
                 return;
             }
@@ -109,8 +109,8 @@ namespace Assets.Scripts.CharacterControlling
                         if (!_isMoving)
                         {
                             _isMoving = true;
-                            _character.SoundLoopEvent("Pushing", true);
-                            _character.SoundLoopEvent(GetBoxPushingNameSound(), true);
+                            _character.SoundLoopEvent.Invoke("Pushing", true);
+                            _character.SoundLoopEvent.Invoke(GetBoxPushingNameSound(), true);
                         }
                     }
                     else if (Mathf.Sign(scale) != Mathf.Sign(num) && (!_character.AnimationSystem.AnimationName.Contains("15") || _character.AnimationSystem.timeScale == 0f))
@@ -119,8 +119,8 @@ namespace Assets.Scripts.CharacterControlling
                         if (!_isMoving)
                         {
                             _isMoving = true;
-                            _character.SoundLoopEvent("Pushing", true);
-                            _character.SoundLoopEvent(GetBoxPushingNameSound(), true);
+                            _character.SoundLoopEvent.Invoke("Pushing", true);
+                            _character.SoundLoopEvent.Invoke(GetBoxPushingNameSound(), true);
                         }
                     }
                     // Unfreezes a clip that was paused while idle.
@@ -142,8 +142,8 @@ namespace Assets.Scripts.CharacterControlling
         }
         public override void DoBeforeLeaving()
         {
-            _character.SoundLoopEvent("Pushing", false);
-            _character.SoundLoopEvent(GetBoxPushingNameSound(), false);
+            _character.SoundLoopEvent.Invoke("Pushing", false);
+            _character.SoundLoopEvent.Invoke(GetBoxPushingNameSound(), false);
             _character.AnimationSystem.timeScale = 1f;
             _character.LeftLegIkConstraint.castDistance = 0.6f;
             _character.LeftFootIkConstraint.castDistance = 0.6f;

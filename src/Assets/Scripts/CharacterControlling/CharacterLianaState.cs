@@ -75,7 +75,7 @@ namespace Assets.Scripts.CharacterControlling
                     _character.AnimationSystem.AnimationState.SetAnimation(0, "13_liana_moving_down", loop: true);
                     if (!_isMoving)
                     {
-                        _character.SoundLoopEvent(_character.LianaToHandle.SoundName, true);
+                        _character.SoundLoopEvent.Invoke(_character.LianaToHandle.SoundName, true);
                         _isMoving = true;
                     }
                 }
@@ -93,7 +93,7 @@ namespace Assets.Scripts.CharacterControlling
                     _character.AnimationSystem.AnimationState.SetAnimation(0, "13_liana_moving_up", loop: true);
                     if (!_isMoving)
                     {
-                        _character.SoundLoopEvent(_character.LianaToHandle.SoundName, true);
+                        _character.SoundLoopEvent.Invoke(_character.LianaToHandle.SoundName, true);
                         _isMoving = true;
                     }
                 }
@@ -103,7 +103,7 @@ namespace Assets.Scripts.CharacterControlling
                 _character.AnimationSystem.AnimationState.SetAnimation(0, "12_liana_idle", loop: true);
                 if (_isMoving)
                 {
-                    _character.SoundLoopEvent(_character.LianaToHandle.SoundName, false);
+                    _character.SoundLoopEvent.Invoke(_character.LianaToHandle.SoundName, false);
                     _isMoving = false;
                 }
             }
@@ -118,7 +118,7 @@ namespace Assets.Scripts.CharacterControlling
             _character.LeftFootIkConstraint.castDistance = 0f;
             _character.RightLegIkConstraint.castDistance = 0f;
             _character.RightFootIkConstraint.castDistance = 0f;
-            _character.SoundLoopEvent(_character.LianaToHandle.SoundName, true);
+            _character.SoundLoopEvent.Invoke(_character.LianaToHandle.SoundName, true);
             _isMoving = true;
             _character.AnimationSystem.AnimationState.SetAnimation(0, "13_liana_moving_up", loop: true);
             // Turns the hero to face the vine before snapping.
@@ -136,7 +136,7 @@ namespace Assets.Scripts.CharacterControlling
         }
         public override void DoBeforeLeaving()
         {
-            _character.SoundLoopEvent(_character.LianaToHandle.SoundName, false);
+            _character.SoundLoopEvent.Invoke(_character.LianaToHandle.SoundName, false);
             _character.LeftLegIkConstraint.castDistance = 0.6f;
             _character.LeftFootIkConstraint.castDistance = 0.6f;
             _character.RightLegIkConstraint.castDistance = 0.6f;

@@ -10,7 +10,6 @@ using Assets.Scripts.NPC;
 using CnControls;
 using CreativeSpore.SuperTilemapEditor;
 
-using DG.Tweening;
 
 using Rewired;
 
@@ -1001,7 +1000,7 @@ namespace Assets.Scripts.CharacterControlling {
             }
         }
 
-        public void AddFx(string animation, int id) {
+        public void AddFx(string animation, int id = 0) {
             // Effects spawn 0.4 below the character and slightly toward the camera, under the same
             // parent, so they ride elevators too.
             var fxAnimObject = Instantiate(FxAnimPrefab, Transform.position + Vector3.down * 0.4f - Vector3.forward * 0.01f, Quaternion.identity, Transform.parent == null ? null : Transform.parent);

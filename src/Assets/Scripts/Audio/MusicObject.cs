@@ -1,0 +1,62 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Assets.Scripts.Audio
+{
+    /// <summary>
+    /// Plays the music on its own AudioSource: the menu and level music from the start, the boss
+    /// music on request, and fades it out.
+    /// </summary>
+    public class MusicObject : MonoBehaviour
+    {
+        public AudioSource MusicSource;
+        public AudioClip Music;
+        public AudioClip BossFightMusic;
+        public float Volume = 1f;
+
+        private void Start()
+        {
+            if (MusicSource == null)
+            {
+                MusicSource = gameObject.AddComponent<AudioSource>();
+            }
+            MusicSource.loop = true;
+            MusicSource.volume = Volume;
+            if (Music != null && !MusicSource.isPlaying)
+            {
+                MusicSource.clip = Music;
+                MusicSource.Play();
+            }
+        }
+
+        public void SetBossFightMusic()
+        {
+            StopCoroutine("Mute");
+            MusicSource.clip = BossFightMusic;
+            MusicSource.volume = Volume;
+            MusicSource.Play();
+        }
+
+        /// <summary>
+        /// Lowers the volume to silence over time seconds (real time, so a paused game fades too).
+        /// </summary>
+        public void MuteMusicInTime(float time)
+        {
+            StopCoroutine("Mute");
+            StartCoroutine("Mute", time);
+        }
+
+        private IEnumerator Mute(float time)
+        {
+            float start = MusicSource.volume;
+            float passed = 0f;
+            while (passed < time)
+            {
+                passed += Time.unscaledDeltaTime;
+                MusicSource.volume = Mathf.Lerp(start, 0f, passed / time);
+                yield return null;
+            }
+            MusicSource.volume = 0f;
+        }
+    }
+}

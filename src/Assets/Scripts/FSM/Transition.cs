@@ -1,0 +1,33 @@
+namespace Assets.Scripts.FSM
+{
+    public enum Transition
+    {
+        CharacterIdle,
+        CharacterRun,
+        CharacterJump,
+        CharacterJumpIce,
+        CharacterDmgd,
+        CharacterFight,
+        CharacterShoot,
+        CharacterClimb,
+        CharacterLadder,
+        CharacterBoxHandle,
+        CharacterLiana,
+        CharacterMushroom,
+        CharacterSlowingDirt,
+        CharacterIce,
+        CharacterSpit,
+        Idle,
+        Afk,
+        Move,
+        SawPlayer,
+        LostPlayer,
+        Dmg,
+        FightState1,
+        FightState2,
+        FightState3,
+        VillageRiding,
+        VillageRocket,
+        VillageReloading
+    }
+}

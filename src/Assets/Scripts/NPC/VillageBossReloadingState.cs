@@ -1,0 +1,34 @@
+using Assets.Scripts.FSM;
+
+namespace Assets.Scripts.NPC
+{
+    /// <summary>
+    /// Reloading the turret: the shooting that follows (the boss's handler of the clip's end) is a
+    /// new round of volleys.
+    /// </summary>
+    public class VillageBossReloadingState : FSMState
+    {
+        private readonly Village_Boss_NPC _npc;
+
+        public VillageBossReloadingState(Village_Boss_NPC npc)
+        {
+            _npc = npc;
+            stateID = StateID.VillageReloading;
+        }
+
+        public override void Reason()
+        {
+        }
+
+        public override void Act()
+        {
+            _npc.Move(0);
+        }
+
+        public override void DoBeforeEntering()
+        {
+            _npc.ShootCount = 0;
+            _npc.AnimationSystem.AnimationState.SetAnimation(1, "04 - Reload", false);
+        }
+    }
+}

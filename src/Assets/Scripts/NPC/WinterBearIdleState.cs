@@ -1,0 +1,41 @@
+using Assets.Scripts.CharacterControlling;
+using Assets.Scripts.FSM;
+using UnityEngine;
+
+namespace Assets.Scripts.NPC
+{
+    /// <summary>
+    /// The bear stands and waits; a player within SightDistance and 2 units up or down starts the chase.
+    /// </summary>
+    public class WinterBearIdleState : FSMState
+    {
+        private const float SightDistance = 5f;
+
+        private readonly WinterBear _bear;
+
+        public WinterBearIdleState(WinterBear bear)
+        {
+            _bear = bear;
+            stateID = StateID.Idle;
+        }
+
+        public override void Reason()
+        {
+            Vector3 player = FSMCharacterControl.Instance.Transform.position;
+            if (Vector2.Distance(player, _bear.Transform.position) < SightDistance && Mathf.Abs(player.y - _bear.Transform.position.y) <= 2)
+            {
+                _bear.SetTransition(Transition.SawPlayer);
+            }
+        }
+
+        public override void Act()
+        {
+            _bear.Move(0);
+        }
+
+        public override void DoBeforeEntering()
+        {
+            _bear.AnimationSystem.AnimationState.SetAnimation(0, "idle", true);
+        }
+    }
+}
