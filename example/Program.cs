@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Assets.Scripts.CharacterControlling;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -77,16 +79,23 @@ public static class Program
     public static void Click(string objectName)
     {
         GameObject target = GameObject.Find(objectName);
-        if (target == null)
+        if (target == null || !Pointer.Click(target))
         {
-            Console.WriteLine("click: no active object named " + objectName);
-            return;
+            Console.WriteLine("click: nothing to click named " + objectName);
         }
-        Console.WriteLine("click: " + objectName);
     }
 
+    /// <summary>The scene, and the player's state, position, lives and souls when there is a player.</summary>
     public static string Status()
     {
-        return "scene: " + SceneManager.GetActiveScene().path;
+        string status = "scene: " + SceneManager.GetActiveScene().path;
+        FSMCharacterControl player = FSMCharacterControl.Instance;
+        if (player != null && player.Fsm != null)
+        {
+            Vector3 p = player.Transform.position;
+            status += string.Format(CultureInfo.InvariantCulture, "; player: {0} at ({1:F2}, {2:F2}); lives: {3}; souls: {4}",
+                player.Fsm.CurrentStateID, p.x, p.y, player.Lives, UIController.Instance == null ? "-" : UIController.Instance.SoulsText.text);
+        }
+        return status;
     }
 }

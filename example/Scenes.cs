@@ -6,7 +6,7 @@ using UnityEngine;
 /// The scenes of the game as the host lays them out: what the engine would load from the scene
 /// files. Each method creates a scene's objects and sets their inspector fields.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string MainMenu = "MainMenu";
     public const string Loader = "Loader";
@@ -28,25 +28,11 @@ public static class Scenes
         }
     }
 
-    public static void MenuScene()
-    {
-        var manager = new GameObject("InfoLoadManager").AddComponent<InfoLoadManager>();
-        manager.MainMenu = MainMenu;
-    }
-
     public static void LoaderScene()
     {
         var screen = new GameObject("LoadingScreen") { tag = "LoadingScreen" };
         var picture = new GameObject("Picture");
         picture.transform.SetParent(screen.transform);
         picture.SetActive(false);
-    }
-
-    public static void TrailerScene()
-    {
-    }
-
-    public static void LevelScene()
-    {
     }
 }
