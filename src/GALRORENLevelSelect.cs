@@ -29,7 +29,7 @@ public class GALRORENLevelSelect : MonoBehaviour
     {
         if (InfoLoadManager.Instance.AllLevelsComplete())
         {
-            UIGamepadController.Instance.Roadmaps[2].CurrentSelect = InfoLoadManager.Instance.LastLevel - 1;
+            UIGamepadController.Instance.Roadmaps[2].CurrentSelect = Mathf.Max(InfoLoadManager.Instance.LastLevel, 1) - 1;
         }
         else if (!InfoLoadManager.Instance.AllLevelsComplete() && !changeChapter())
         {

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Assets.Scripts.Audio
 {
     /// <summary>
-    /// Plays the music on its own AudioSource: the menu and level music from the start, the boss
-    /// music on request, and fades it out.
+    /// Plays the music on its own AudioSource: the music starts again at full volume with each level
+    /// switch (the menu included), the boss music plays on request, and the music fades out.
     /// </summary>
     public class MusicObject : MonoBehaviour
     {
@@ -14,17 +14,28 @@ namespace Assets.Scripts.Audio
         public AudioClip BossFightMusic;
         public float Volume = 1f;
 
-        private void Start()
+        private void Awake()
         {
             if (MusicSource == null)
             {
                 MusicSource = gameObject.AddComponent<AudioSource>();
             }
             MusicSource.loop = true;
+            InfoLoadManager.OnLevelSwitchedDelegate += PlayMusic;
+        }
+
+        private void OnDestroy()
+        {
+            InfoLoadManager.OnLevelSwitchedDelegate -= PlayMusic;
+        }
+
+        private void PlayMusic(int chapter, int level)
+        {
+            StopCoroutine("Mute");
+            MusicSource.clip = Music;
             MusicSource.volume = Volume;
-            if (Music != null && !MusicSource.isPlaying)
+            if (Music != null)
             {
-                MusicSource.clip = Music;
                 MusicSource.Play();
             }
         }
