@@ -216,6 +216,7 @@ namespace UnityEngine
             _prefabs.Clear();
             LogLines.Clear();
             Exceptions.Clear();
+            LogWriter = null;
             _layoutDepth = 0;
             _fixedAccumulator = 0;
             ActiveSceneHandle = _nextSceneHandle++;
