@@ -406,7 +406,7 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
             }
         }
         Camera.orthographicSize = MaxCameraSize;
-        _isEventing = false;
+        _lookingAtArea = false;
     }
 
     #endregion

@@ -19,7 +19,19 @@ public abstract class GameTest : IDisposable
         SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = SaveFolder;
         Engine.Reset();
+        ForgetGameStatics();
         Scenes.Register();
+    }
+
+    /// <summary>The game's static state as a new run of the program has it.</summary>
+    private static void ForgetGameStatics()
+    {
+        GALRORENCheater.immortality = false;
+        LocalizationManager.currentLanguage = LocalizationManager.Languages.English;
+        InfoLoadManager.OnLevelSwitchDelegate = null;
+        InfoLoadManager.OnLevelSwitchedDelegate = null;
+        InfoLoadManager.OnLevelFinishedDelegate = null;
+        GALROREN.Controllers.GALRORENControllerPC.player = null;
     }
 
     public virtual void Dispose()
@@ -43,6 +55,7 @@ public abstract class GameTest : IDisposable
     {
         Engine.Shutdown();
         Engine.Reset();
+        ForgetGameStatics();
         Scenes.Register();
         StartProgram();
     }

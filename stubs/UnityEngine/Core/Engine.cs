@@ -125,6 +125,9 @@ namespace UnityEngine
             _inFrame = true;
             try
             {
+                // What the host's calls destroyed between frames goes first, as at the end of the
+                // frame in which the event system would have delivered those calls.
+                ProcessDestroys();
                 float dt = Time.frameDelta;
                 Time.frameCount++;
                 Time.unscaledTime += dt;
