@@ -125,7 +125,7 @@ public static partial class Scenes
             player.BodyBoneTransform = Bone("body", go.transform, new Vector3(0.4f, 1.4f)).transform;
 
             player.Sword = Build.With<SwordController>("Sword", go.transform);
-            var blade = Build.With<BoxCollider2D>("SwordCollider", player.Sword.transform);
+            var blade = Build.With<BoxCollider2D>("SwordColliders", player.Sword.transform);
             blade.gameObject.tag = "SwordColliders";
             blade.isTrigger = true;
             blade.size = new Vector2(1.2f, 1.4f);
