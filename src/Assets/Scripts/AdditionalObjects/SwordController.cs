@@ -21,6 +21,8 @@ namespace Assets.Scripts.AdditionalObjects
 
         private readonly List<NPC.NPC> _hitThisSwing = new List<NPC.NPC>();
 
+        private readonly Collider2D[] _touching = new Collider2D[16];
+
         public bool IsActive
         {
             get { return _isActive; }
@@ -43,19 +45,30 @@ namespace Assets.Scripts.AdditionalObjects
             IsActive = false;
         }
 
-        private void OnTriggerEnter2D(Collider2D other)
+        /// <summary>
+        /// Trigger messages go to the colliders' own objects and the player's body, not to the sword
+        /// above them, so the sword looks for what its colliders overlap.
+        /// </summary>
+        private void Update()
         {
-            Hit(other);
-        }
-
-        private void OnTriggerStay2D(Collider2D other)
-        {
-            Hit(other);
+            if (!_isActive)
+            {
+                return;
+            }
+            var filter = new ContactFilter2D { useTriggers = true };
+            foreach (Collider2D sword in Colliders)
+            {
+                int count = sword.OverlapCollider(filter, _touching);
+                for (int i = 0; i < count; i++)
+                {
+                    Hit(_touching[i]);
+                }
+            }
         }
 
         private void Hit(Collider2D other)
         {
-            if (!_isActive || !other.CompareTag("NPCPart"))
+            if (!other.CompareTag("NPCPart"))
             {
                 return;
             }

@@ -138,11 +138,12 @@ namespace Assets.Scripts.CharacterControlling
         }
 
         /// <summary>
-        /// Moves straight down until the character stands on something (at most 100 units).
+        /// Moves straight down, at least once, until the character stands on something (at most
+        /// 100 units).
         /// </summary>
         public void warpToGrounded()
         {
-            for (int i = 0; i < 100 && !isGrounded; i++)
+            for (int i = 0; i < 100 && (i == 0 || !isGrounded); i++)
             {
                 move(new Vector3(0f, -1f, 0f));
             }

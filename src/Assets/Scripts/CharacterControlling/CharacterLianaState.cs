@@ -50,9 +50,8 @@ namespace Assets.Scripts.CharacterControlling
                     _canMoveUp = false;
                 }
             }
-            // Compares absolute x values, so the 2-unit reach limit is measured from the origin
-            // and is only a distance check where both sides of the origin agree.
-            if (Mathf.Abs(_character.Transform.position.x) > Mathf.Abs(_character.LianaToHandle.Transform.position.x) + 2f)
+            // More than 2 units from the vine sideways lets go.
+            if (Mathf.Abs(_character.Transform.position.x - _character.LianaToHandle.Transform.position.x) > 2f)
             {
                 _character.SetTransition(Transition.CharacterIdle);
             }
