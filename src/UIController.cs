@@ -398,7 +398,7 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void UpdateHpImage()
     {
-        int hitPoints = Assets.Scripts.CharacterControlling.FSMCharacterControl.Instance.Lives;
+        int hitPoints = FSMCharacterControl.Instance != null ? FSMCharacterControl.Instance.Lives : CharacterControl.Instance.Lives;
         for (int i = 0; i < 3; i++)
         {
             HitPoints.transform.GetChild(i).GetChild(0).gameObject.SetActive(hitPoints > i);

@@ -54,10 +54,11 @@ namespace Assets.Scripts.NPC
                     new Vector2(npc.Transform.position.x, 0f)) > npc.AttackDistance)
             {
                 npc.Move((FSMCharacterControl.Instance.Transform.position - npc.Transform.position).normalized.x);
-                // Probes the tile 0.3 below the collider's left-bottom corner; uint.MaxValue means
-                // no tile, so the bear stops at a ledge instead of walking off.
+                // Probes the tile 0.3 below the collider's front-bottom corner (a positive scale.x
+                // faces left); uint.MaxValue means no tile, so the bear stops at a ledge instead of
+                // walking off.
                 if (npc.Map.GetTileData(npc.Map.transform.InverseTransformPoint(
-                        new Vector3(npc.Controller.CapsuleCollider.bounds.min.x,
+                        new Vector3(npc.Transform.localScale.x > 0 ? npc.Controller.CapsuleCollider.bounds.min.x : npc.Controller.CapsuleCollider.bounds.max.x,
                             npc.Controller.CapsuleCollider.bounds.min.y - 0.3f))) == uint.MaxValue)
                 {
                     npc.SetTransition(Transition.LostPlayer);

@@ -5,7 +5,9 @@ using UnityEngine;
 namespace Assets.Scripts.NPC
 {
     /// <summary>
-    /// The bear stands and waits; a player within SightDistance and 2 units up or down starts the chase.
+    /// The bear stands and waits; a player within SightDistance and 2 units up or down starts the
+    /// chase, when there is ground under the bear's front on the player's side (so a bear that
+    /// stopped at a ledge stays there).
     /// </summary>
     public class WinterBearIdleState : FSMState
     {
@@ -22,7 +24,10 @@ namespace Assets.Scripts.NPC
         public override void Reason()
         {
             Vector3 player = FSMCharacterControl.Instance.Transform.position;
-            if (Vector2.Distance(player, _bear.Transform.position) < SightDistance && Mathf.Abs(player.y - _bear.Transform.position.y) <= 2)
+            Bounds body = _bear.Controller.CapsuleCollider.bounds;
+            Vector3 front = new Vector3(player.x < _bear.Transform.position.x ? body.min.x : body.max.x, body.min.y - 0.3f);
+            if (Vector2.Distance(player, _bear.Transform.position) < SightDistance && Mathf.Abs(player.y - _bear.Transform.position.y) <= 2
+                && _bear.Map.GetTileData(_bear.Map.transform.InverseTransformPoint(front)) != uint.MaxValue)
             {
                 _bear.SetTransition(Transition.SawPlayer);
             }
