@@ -55,7 +55,9 @@ namespace Assets.Scripts.NPC
                 _npc.Move(0);
                 return;
             }
-            if ((_targetX - _npc.Transform.position.x) * _direction <= 0)
+            // A wall (the arena's closed door) may stop the charge short of the far side.
+            bool blocked = _direction > 0 ? _npc.Controller.collisionState.right : _npc.Controller.collisionState.left;
+            if ((_targetX - _npc.Transform.position.x) * _direction <= 0 || blocked)
             {
                 _stopping = true;
                 _npc.CurrentlyOnRade = false;

@@ -295,15 +295,14 @@ namespace Assets.Scripts.NPC
 					Transform.position.x > FSMCharacterControl.Instance.Transform.position.x
 						? "attack_eyes"
 						: "attack_eyes_left", false);
-				// The search tests distance to the platform's point offset by (3.25, 1) but stores
-				// the distance to the platform origin as the running best.
+				// The platform whose point offset by (3.25, 1) is nearest the player is the target.
 				var closest = 100500f;
 				for (var i = 0; i < Platforms.PlatformTransforms.Length; i++)
 				{
 					if (Vector2.Distance(Platforms.PlatformTransforms[i].position + new Vector3(3.25f, 1f),
 						FSMCharacterControl.Instance.Transform.position) < closest)
 					{
-						closest = Vector2.Distance(Platforms.PlatformTransforms[i].position,
+						closest = Vector2.Distance(Platforms.PlatformTransforms[i].position + new Vector3(3.25f, 1f),
 							FSMCharacterControl.Instance.Transform.position);
 						PlatformToHitIn = i;
 					}
