@@ -170,18 +170,4 @@ public static class DarkWoodBossScenery
         };
         return played;
     }
-
-    /// <summary>Runs frames until the condition holds (at most the given seconds); false if it never did.</summary>
-    public static bool RunUntil(System.Func<bool> condition, float seconds)
-    {
-        for (int frame = 0; frame < seconds * 60; frame++)
-        {
-            if (condition())
-            {
-                return true;
-            }
-            Engine.RunFrame();
-        }
-        return condition();
-    }
 }

@@ -19,16 +19,6 @@ public class EnemyTests : GameTest
         Engine.RunFrame();
     }
 
-    /// <summary>Runs frames until done holds, for at most the given seconds; whether it held.</summary>
-    private static bool RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-        {
-            Engine.RunFrame();
-        }
-        return done();
-    }
-
     private static void Press(string button)
     {
         Input.SetButton(button, true);

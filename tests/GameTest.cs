@@ -65,6 +65,16 @@ public abstract class GameTest : IDisposable
         Engine.Step(count);
     }
 
+    /// <summary>Runs frames until done holds, for at most that many seconds; whether it holds.</summary>
+    protected static bool RunUntil(Func<bool> done, float seconds = 20)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++)
+        {
+            Engine.RunFrame();
+        }
+        return done();
+    }
+
     protected static string ActiveScene
     {
         get { return SceneManager.GetActiveScene().path; }

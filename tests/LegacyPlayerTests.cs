@@ -96,15 +96,6 @@ public class LegacyPlayerTests : GameTest
     }
 
     /// <summary>Runs frames until done holds, for at most the given seconds; whether it held.</summary>
-    private static bool RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-        {
-            Engine.RunFrame();
-        }
-        return done();
-    }
-
     /// <summary>A 1 x 1 trigger on the floor at x.</summary>
     private static GameObject Zone(string name, float x, string tag = "Untagged")
     {

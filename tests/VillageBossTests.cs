@@ -32,15 +32,6 @@ public class VillageBossTests : GameTest
         return entry == null ? null : entry.animation.name;
     }
 
-    private static bool RunUntil(Func<bool> done, float seconds = 20)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-        {
-            Engine.RunFrame();
-        }
-        return done();
-    }
-
     /// <summary>The level with the arena; the player walks through the open door into it.</summary>
     private void EnterArena(int hitPoints = 4)
     {

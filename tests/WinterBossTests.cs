@@ -30,15 +30,6 @@ public class WinterBossTests : GameTest
         get { return _boss.AnimationSystem.AnimationState.GetCurrent(0).animation.name; }
     }
 
-    private static bool RunUntil(Func<bool> done, float seconds = 10)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-        {
-            Engine.RunFrame();
-        }
-        return done();
-    }
-
     private void Arena(int hitPoints = 6)
     {
         Scenes.StartLevel(5, 10);
