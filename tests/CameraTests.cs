@@ -159,7 +159,6 @@ public class CameraTests : GameTest
     [Fact]
     public void Shake()
     {
-        GALRORENCheater.immortality = false; // a static: another test's unfinished event pan may leave it on
         Scenes.StartLevel(1, 1);
         Player.Transform.position = new Vector3(30, Scenes.StandHeight, 0);
         Frames(120);

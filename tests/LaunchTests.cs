@@ -143,10 +143,8 @@ public class LocalizationTests : GameTest
     [Fact]
     public void TextFollowsTheCurrentLanguage()
     {
-        LocalizationManager.currentLanguage = LocalizationManager.Languages.English;
         Assert.Equal("Village", LocalizationManager.GetLocalizedText("Village"));
         LocalizationManager.currentLanguage = LocalizationManager.Languages.Українська;
         Assert.Equal("Село", LocalizationManager.GetLocalizedText("Village"));
-        LocalizationManager.currentLanguage = LocalizationManager.Languages.English;
     }
 }

@@ -15,12 +15,6 @@ public class SettingsTests : GameTest
 
     private static UIGamepadController Pad { get { return UIGamepadController.Instance; } }
 
-    public override void Dispose()
-    {
-        LocalizationManager.currentLanguage = LocalizationManager.Languages.English;
-        base.Dispose();
-    }
-
     /// <summary>Presses a pad button for one frame, then lets 0.25 s pass so the next press counts.</summary>
     internal static void Press(string button)
     {

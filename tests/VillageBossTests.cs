@@ -20,12 +20,6 @@ public class VillageBossTests : GameTest
         get { return FSMCharacterControl.Instance; }
     }
 
-    public override void Dispose()
-    {
-        GALRORENCheater.immortality = false;
-        base.Dispose();
-    }
-
     private string Track(int track)
     {
         Spine.TrackEntry entry = _boss.AnimationSystem.AnimationState.GetCurrent(track);

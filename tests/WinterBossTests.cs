@@ -19,12 +19,6 @@ public class WinterBossTests : GameTest
         get { return FSMCharacterControl.Instance; }
     }
 
-    public override void Dispose()
-    {
-        GALRORENCheater.immortality = false;
-        base.Dispose();
-    }
-
     private string Track0
     {
         get { return _boss.AnimationSystem.AnimationState.GetCurrent(0).animation.name; }
