@@ -405,6 +405,14 @@ public class PlayerTests : GameTest
     public void Ice()
     {
         P.SetTransition(Transition.CharacterIce);
+        float standX = P.Transform.position.x;
+        Press("Jump");
+        Assert.Equal(StateID.CharacterJumpIce, State);
+        Until(() => State == StateID.CharacterIdle);
+        Assert.Equal(standX, P.Transform.position.x);
+        Assert.Equal(Scenes.StandHeight, P.Transform.position.y, 2);
+
+        P.SetTransition(Transition.CharacterIce);
         Assert.Equal("11_ice_skating", Track());
         Input.SetAxis("Horizontal", -1);
         Frames(60);

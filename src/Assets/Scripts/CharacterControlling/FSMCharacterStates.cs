@@ -511,7 +511,7 @@ namespace Assets.Scripts.CharacterControlling
                 _character.Transform.position.y + 0.3f,
                 _character.Transform.position.z);
 
-            _dir = (_character.Velocity.x / _character.RunSpeed);
+            _dir = _character.RunSpeed > 0 ? (_character.Velocity.x / _character.RunSpeed) : 0;
             _character.WasJumpPressed = false;
             if ((_character.Controller.platformMask & (1 << LayerMask.NameToLayer("SwitchableColliders"))) != 0)
             {
