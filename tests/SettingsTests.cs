@@ -78,6 +78,7 @@ public class SettingsTests : GameTest
 
         RestartProgram();
         Assert.Equal(LocalizationManager.Languages.Русский, LocalizationManager.currentLanguage);
+        Assert.Equal("Играть", GameObject.Find("PlayButton").GetComponentInChildren<Text>().text);
     }
 
     [Fact]
