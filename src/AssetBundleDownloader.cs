@@ -65,10 +65,10 @@ public class AssetBundleDownloader : MonoBehaviour
             {
                 Debug.LogError(www.error);
                 // Clearing the whole cache forces a fresh download on retry. The retry runs as a
-                // nested routine in the caller's coroutine (it outlives this object) until one succeeds.
+                // new coroutine and repeats until a download succeeds.
                 Caching.ClearCache();
                 Errored = true;
-                yield return LoadTrailer();
+                StartCoroutine(LoadTrailer());
                 yield break;
             }
             else

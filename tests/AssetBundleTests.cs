@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,18 +10,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// AssetBundleDownloader against an HTTP server on 127.0.0.1. Its Start destroys it at the end of
-/// its first frame, so a script calls it before: right after it is laid out, as from an Awake.
+/// AssetBundleDownloader against an HTTP server on 127.0.0.1. Its Start destroys its object, so a
+/// scene holds it with the component disabled: Start never runs, and its coroutines do.
 /// </summary>
 public class AssetBundleTests : GameTest
 {
     private const string TrailerScene = "Assets/Scenes/Trailer.unity";
     private readonly Server _server = new Server();
-    private Host _host;
-
-    private sealed class Host : MonoBehaviour
-    {
-    }
 
     /// <summary>Answers 200 with a file's text, 404 for a path it lacks; counts requests by path.</summary>
     private sealed class Server : IDisposable
@@ -90,16 +84,13 @@ public class AssetBundleTests : GameTest
         base.Dispose();
     }
 
-    /// <summary>Lays out a downloader with its inspector fields (and the calling script once).</summary>
+    /// <summary>Lays out a downloader, disabled, with its inspector fields.</summary>
     private AssetBundleDownloader Downloader(uint version = 1, params uint[] crcs)
     {
         using (Engine.Layout())
         {
-            if (_host == null)
-            {
-                _host = new GameObject("Host").AddComponent<Host>();
-            }
             var d = new GameObject("AssetBundleDownloader").AddComponent<AssetBundleDownloader>();
+            d.enabled = false;
             d.Version = version;
             d.TrailerLink = _server.Url + "trailer";
             d.BundleLinks = Enumerable.Range(0, 4).Select(i => _server.Url + "chapter" + i).ToArray();
@@ -110,16 +101,11 @@ public class AssetBundleTests : GameTest
         }
     }
 
-    private void Call(IEnumerator routine)
-    {
-        _host.StartCoroutine(routine);
-    }
-
     [Fact]
     public void LoadTrailerKeepsTheServedBundle()
     {
         AssetBundleDownloader d = Downloader(1, 1, 1, 1, 1, 0);
-        Call(d.LoadTrailer());
+        d.StartCoroutine(d.LoadTrailer());
         Frames(1);
 
         Assert.Equal(new[] { TrailerScene }, d.TrailerBundle.GetAllScenePaths());
@@ -129,24 +115,31 @@ public class AssetBundleTests : GameTest
     }
 
     [Fact]
-    public void LoadTrailerAfter404ClearsTheCacheAndRetriesUntilServed()
+    public void A404ClearsTheCacheAndIsRetriedInLaterFramesUntilServed()
     {
         _server.Files.TryRemove("trailer", out _);
-        AssetBundleDownloader d = Downloader();
-        Call(d.LoadExactBundle(2));
-        Call(d.LoadTrailer());
+        _server.Files.TryRemove("chapter1", out _);
+        AssetBundleDownloader trailer = Downloader();
+        AssetBundleDownloader chapter = Downloader();
+        chapter.StartCoroutine(chapter.LoadExactBundle(2));
+        Frames(1);
+        trailer.StartCoroutine(trailer.LoadTrailer());
+        chapter.StartCoroutine(chapter.LoadExactBundle(3));
         Frames(3);
-        Assert.True(d.Errored);
-        Assert.Null(d.TrailerBundle);
-        Assert.True(_server.Count("trailer") > 2);
+        Assert.True(trailer.Errored && chapter.Errored);
+        Assert.Null(trailer.TrailerBundle);
+        Assert.True(_server.Count("trailer") > 2 && _server.Count("chapter1") > 2);
 
         _server.Files["trailer"] = TrailerScene;
+        _server.Files["chapter1"] = "Assets/Scenes/Chapter3.unity";
         Frames(2);
-        Assert.False(d.Errored);
-        Assert.Equal(new[] { TrailerScene }, d.TrailerBundle.GetAllScenePaths());
+        Assert.False(trailer.Errored || chapter.Errored);
+        Assert.Equal(new[] { TrailerScene }, trailer.TrailerBundle.GetAllScenePaths());
+        Assert.Equal(new[] { "Assets/Scenes/Chapter3.unity" }, chapter.AssetBundles[1].GetAllScenePaths());
         Assert.Contains("Error: HTTP/1.1 404 Not Found", Engine.LogLines);
 
-        Call(Downloader().LoadExactBundle(2));
+        AssetBundleDownloader again = Downloader();
+        again.StartCoroutine(again.LoadExactBundle(2));
         Frames(1);
         Assert.Equal(2, _server.Count("chapter0"));
         NoExceptions();
@@ -156,7 +149,7 @@ public class AssetBundleTests : GameTest
     public void LoadExactBundleFetchesTheChaptersLinkWithItsCrc()
     {
         AssetBundleDownloader d = Downloader(1, 1, 0, 1, 1, 1);
-        Call(d.LoadExactBundle(3));
+        d.StartCoroutine(d.LoadExactBundle(3));
         Frames(1);
 
         Assert.Equal(new[] { "Assets/Scenes/Chapter3.unity" }, d.AssetBundles[1].GetAllScenePaths());
@@ -166,31 +159,26 @@ public class AssetBundleTests : GameTest
     }
 
     [Fact]
-    public void UnloadBundlesUnloadsTheChapterAndTrailerAtTheEndOfTheFrame()
+    public void UnloadBundlesInALaterFrameUnloadsTheChapterAndTrailer()
     {
         AssetBundleDownloader d = Downloader();
-        Call(d.LoadTrailer());
-        Call(LoadThenUnload(d));
-        Frames(1);
+        d.StartCoroutine(d.LoadTrailer());
+        d.StartCoroutine(d.LoadExactBundle(2));
+        Frames(2);
+        Assert.False(d.AssetBundles[0] == null || d.TrailerBundle == null);
 
-        Assert.NotNull(d.AssetBundles[0]);
-        Assert.NotNull(d.TrailerBundle);
+        d.UnloadBundles();
+        Frames(1);
         Assert.True(d.AssetBundles[0] == null && d.TrailerBundle == null);
         Assert.Contains("Unloading bundles", Engine.LogLines);
         NoExceptions();
-    }
-
-    private static IEnumerator LoadThenUnload(AssetBundleDownloader d)
-    {
-        yield return d.LoadExactBundle(2);
-        d.UnloadBundles();
     }
 
     [Fact]
     public void CrcMismatchLeavesTheBundleUnloaded()
     {
         AssetBundleDownloader d = Downloader(1, 1, 0, 0, 0, 0);
-        Call(d.LoadExactBundle(2));
+        d.StartCoroutine(d.LoadExactBundle(2));
         Frames(1);
 
         Assert.True(d.Errored);
@@ -202,15 +190,17 @@ public class AssetBundleTests : GameTest
     [Fact]
     public void CacheServesTheSameVersionWithoutASecondRequest()
     {
-        Call(Downloader(1).LoadExactBundle(2));
+        AssetBundleDownloader first = Downloader(1);
+        first.StartCoroutine(first.LoadExactBundle(2));
         Frames(1);
         AssetBundleDownloader again = Downloader(1);
-        Call(again.LoadExactBundle(2));
+        again.StartCoroutine(again.LoadExactBundle(2));
         Frames(1);
         Assert.Equal("Assets/Scenes/Chapter2.unity", again.AssetBundles[0].GetAllScenePaths().Single());
         Assert.Equal(1, _server.Count("chapter0"));
 
-        Call(Downloader(2).LoadExactBundle(2));
+        AssetBundleDownloader newer = Downloader(2);
+        newer.StartCoroutine(newer.LoadExactBundle(2));
         Frames(1);
         Assert.Equal(2, _server.Count("chapter0"));
         NoExceptions();
