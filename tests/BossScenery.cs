@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class BossScenery
 {
-    public static Village_Boss_NPC VillageArena(int hitPoints = 4)
+    public static Village_Boss_NPC VillageArena()
     {
         using (Engine.Layout())
         {
@@ -25,7 +25,7 @@ public static class BossScenery
             var boss = go.GetComponent<Village_Boss_NPC>();
             boss.RunSpeed = 10;
             boss.CornRainTime = 3;
-            boss.HitPoints = hitPoints;
+            boss.HitPoints = 4;
             boss.Damage = 1;
             boss.Type = NPCtype.Large;
             boss.AnimationSystem = go.GetComponent<SkeletonAnimation>();
@@ -138,7 +138,7 @@ public static class BossScenery
             go.transform.position = new Vector3(5, 10, 0);
             var boss = go.GetComponent<WinterBoss>();
             boss.Transform = go.transform;
-            boss.HitPoints = hitPoints;
+            boss.HitPoints = 4;
             boss.Platforms = fly;
             boss.AnimationSystem = go.GetComponent<SkeletonAnimation>();
             Spine.SkeletonData art = boss.AnimationSystem.skeletonData;

@@ -27,10 +27,10 @@ public class VillageBossTests : GameTest
     }
 
     /// <summary>The level with the arena; the player walks through the open door into it.</summary>
-    private void EnterArena(int hitPoints = 4)
+    private void EnterArena()
     {
         Scenes.StartLevel(1, 10);
-        _boss = BossScenery.VillageArena(hitPoints);
+        _boss = BossScenery.VillageArena();
         GALRORENCheater.immortality = true;
         Player.Transform.position = new Vector3(13, Scenes.StandHeight, 0);
         Input.SetAxis("Horizontal", 1);
@@ -47,19 +47,32 @@ public class VillageBossTests : GameTest
         Engine.RunSeconds(0.5f);
     }
 
-    /// <summary>The bar brought to half by two shots into a window the test opens (at full health
-    /// the fight only shoots and reloads, so it never opens one), then on to the shower.</summary>
-    private void ToShower()
+    /// <summary>Waits for the window the fight opens (the rocket fires from the arena's left end),
+    /// then shoots once from 7 units to the boss's right, turned towards it.</summary>
+    private void StrikeInTheWindow()
+    {
+        Assert.True(RunUntil(() => _boss.Vulnarable, 60));
+        Player.Transform.position = new Vector3(_boss.transform.position.x + 7, Scenes.StandHeight, 0);
+        Input.SetAxis("Horizontal", -1);
+        Engine.Step(3);
+        Input.ReleaseAll();
+        int hitPoints = _boss.HitPoints;
+        Shoot();
+        Assert.True(RunUntil(() => _boss.HitPoints < hitPoints, 1));
+    }
+
+    /// <summary>The fight on to its first window (three volleys, the reload, a ride, the rocket),
+    /// struck twice: the bar at half, the shower falling. Returns when the window opened.</summary>
+    private float ToShower()
     {
         EnterArena();
-        Assert.True(RunUntil(() => Track(1) == "03 - Shooting"));
-        _boss.MakeVulnerable();
-        Player.Transform.position = new Vector3(33, Scenes.StandHeight, 0);
-        Shoot();
-        Shoot();
-        Assert.True(RunUntil(() => _boss.HitPoints == 2, 2));
-        Player.Transform.position = new Vector3(20, Scenes.StandHeight, 0);
-        Assert.True(RunUntil(() => _boss.CornRainObject.activeSelf));
+        Assert.True(RunUntil(() => _boss.Vulnarable, 60));
+        float opened = Time.time;
+        StrikeInTheWindow();
+        StrikeInTheWindow();
+        Assert.Equal(2, _boss.HitPoints);
+        Assert.True(_boss.CornRainObject.activeSelf);
+        return opened;
     }
 
     [Fact]
@@ -119,17 +132,17 @@ public class VillageBossTests : GameTest
         Assert.True(RunUntil(() => follow() || shell == null, 3));
         Assert.InRange(Vector2.Distance(last, _boss.TargetLockedPosition), 0, 40 / 60f);
         Assert.True(Time.time - fired < 3);
-        Assert.True(RunUntil(() => follow() || Track(1) == "04 - Reload", 5));
-        Assert.Equal(0, _boss.ShootCount);
+        Assert.True(RunUntil(() => follow() || _boss.ShootCount == 0, 5));
         Assert.Equal(9, shells.Count);
-        Assert.True(RunUntil(() => Track(1) == "03 - Shooting", 2));
+        Assert.True(_boss.WatchConstraint.CanRotate);
+        Assert.Equal("05 - Leroy_Jenkins_prepare", Track(1));
         NoExceptions();
     }
 
     [Fact]
     public void RideRocketShower()
     {
-        ToShower();
+        float started = ToShower();
         Assert.True(_boss.Vulnarable);
         Assert.Equal(0, _boss.Damage);
         Assert.True(_boss.RocketLaunched);
@@ -139,7 +152,6 @@ public class VillageBossTests : GameTest
 
         var corn = new HashSet<DamageObjectHolder>();
         float greenMin = 1;
-        float started = Time.time;
         RunUntil(() =>
         {
             foreach (var piece in UnityEngine.Object.FindObjectsOfType<DamageObjectHolder>())
@@ -163,6 +175,7 @@ public class VillageBossTests : GameTest
         float from = _boss.transform.position.x;
         Assert.True(RunUntil(() => Track(1) == "04 - Reload", 6));
         Assert.True(_boss.transform.position.x > from + 20);
+        Assert.True(RunUntil(() => Track(1) == "03 - Shooting", 2));
         Assert.DoesNotContain(Engine.LogLines, l => l.Contains("FSM ERROR"));
         NoExceptions();
     }
@@ -187,18 +200,18 @@ public class VillageBossTests : GameTest
     }
 
     [Fact]
-    public void DamageAndDeath()
+    public void AWindowInEveryThirdOfTheBarLeadsToTheWin()
     {
-        EnterArena(2);
-        Assert.True(RunUntil(() => _boss.ShootCount == 1));
-        _boss.MakeVulnerable();
-        Player.Transform.position = new Vector3(33, Scenes.StandHeight, 0);
-        Shoot();
-        Assert.True(RunUntil(() => _boss.HitPoints == 1, 1));
-        Assert.Equal("09 - Damage", Track(2));
-        Assert.Equal(0.5f, UIController.Instance.BossHpIndicatorImage.fillAmount);
-        Shoot();
-        Assert.True(RunUntil(() => _boss.HitPoints == 0, 1));
+        EnterArena();
+        for (int hitPoints = 3; hitPoints > 0; hitPoints--)
+        {
+            StrikeInTheWindow();
+            Assert.Equal(hitPoints, _boss.HitPoints);
+            Assert.Equal("09 - Damage", Track(2));
+            Assert.Equal(hitPoints / 4f, UIController.Instance.BossHpIndicatorImage.fillAmount);
+            Assert.True(RunUntil(() => !_boss.Vulnarable, 10));
+        }
+        StrikeInTheWindow();
         Assert.Equal("10 - Death", Track(1));
         Assert.False(_boss.Vulnarable);
 

@@ -4,7 +4,8 @@ namespace Assets.Scripts.NPC
 {
     /// <summary>
     /// Reloading the turret: the shooting that follows (the boss's handler of the clip's end) is a
-    /// new round of volleys.
+    /// new round of volleys. Above two thirds of the boss bar the volleys alone never lead to a
+    /// ride, so the reload after them goes on to one, and with it to the rocket and its window.
     /// </summary>
     public class VillageBossReloadingState : FSMState
     {
@@ -18,6 +19,10 @@ namespace Assets.Scripts.NPC
 
         public override void Reason()
         {
+            if (_npc.RidesCount == 0 && UIController.Instance.BossHpIndicatorImage.fillAmount > 0.666f)
+            {
+                _npc.SetTransition(Transition.VillageRiding);
+            }
         }
 
         public override void Act()
@@ -28,6 +33,7 @@ namespace Assets.Scripts.NPC
         public override void DoBeforeEntering()
         {
             _npc.ShootCount = 0;
+            _npc.WatchConstraint.CanRotate = true;
             _npc.AnimationSystem.AnimationState.SetAnimation(1, "04 - Reload", false);
         }
     }
