@@ -138,7 +138,7 @@ public static class BossScenery
             go.transform.position = new Vector3(5, 10, 0);
             var boss = go.GetComponent<WinterBoss>();
             boss.Transform = go.transform;
-            boss.HitPoints = 4;
+            boss.HitPoints = hitPoints;
             boss.Platforms = fly;
             boss.AnimationSystem = go.GetComponent<SkeletonAnimation>();
             Spine.SkeletonData art = boss.AnimationSystem.skeletonData;
