@@ -95,7 +95,6 @@ public class LegacyPlayerTests : GameTest
         Input.SetKey(key, false);
     }
 
-    /// <summary>Runs frames until done holds, for at most the given seconds; whether it held.</summary>
     /// <summary>A 1 x 1 trigger on the floor at x.</summary>
     private static GameObject Zone(string name, float x, string tag = "Untagged")
     {

@@ -2,7 +2,6 @@ using System;
 using Assets.Scripts.AdditionalObjects;
 using Assets.Scripts.CharacterControlling;
 using Assets.Scripts.NPC;
-using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -44,18 +43,10 @@ public static class LevelScenery
         return box.gameObject;
     }
 
-    /// <summary>A golem of the given kind and hit points standing on the floor at x, tagged "NPC".</summary>
+    /// <summary>EnemyScenery's golem at x, keeping to its spot, of the given kind and hit points.</summary>
     public static Wasteland_Golem_Large Golem(float x, NPCtype type, int hitPoints)
     {
-        GameObject go = Build.Object("Golem", null, typeof(CapsuleCollider2D), typeof(CharacterController2D), typeof(SkeletonAnimation), typeof(Wasteland_Golem_Large));
-        go.tag = "NPC";
-        go.transform.position = new Vector3(x, 1, 0);
-        go.GetComponent<CapsuleCollider2D>().size = new Vector2(1, 2);
-        go.GetComponent<CharacterController2D>().platformMask = 1 << LayerMask.NameToLayer("Map");
-        var golem = go.GetComponent<Wasteland_Golem_Large>();
-        golem.AnimationSystem = go.GetComponent<SkeletonAnimation>();
-        golem.path = new[] { go.transform.position };
-        golem.DamageParts = new DamagePart[0];
+        var golem = EnemyScenery.Golem(x, false, new Vector3(x, 0));
         golem.Type = type;
         golem.HitPoints = hitPoints;
         return golem;

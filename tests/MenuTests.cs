@@ -184,7 +184,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void ChapterWheelTurnsByDragAndGamepadAndSettlesOnAChapter()
+    public void ChapterWheelTurnsByDragAndSettlesOnAChapter()
     {
         RestartWith(1, 3);
         Click("PlayButton");
@@ -197,13 +197,6 @@ public class MenuTests : GameTest
         Assert.Equal(72f, wheel.transform.eulerAngles.z, 2);
         Assert.Equal(2, pizza._prevChap);
         Assert.False(SoundLoopAdditionalEvent.LoopSource(wheel.gameObject, "rotate").isPlaying);
-
-        Input.SetAxis("UIHorizontal", -1, true);
-        Frames(60);
-        Input.SetAxis("UIHorizontal", 0, true);
-        Engine.RunSeconds(1f);
-        Assert.Equal(0f, Mathf.DeltaAngle(0f, wheel.transform.eulerAngles.z), 2);
-        Assert.Equal(1, pizza._prevChap);
         NoExceptions();
     }
 

@@ -1,6 +1,4 @@
 using Assets.Scripts.CharacterControlling;
-using Assets.Scripts.NPC;
-using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -24,23 +22,6 @@ public static class PlayerScenery
             box.tag = tag;
         }
         return box.gameObject;
-    }
-
-    /// <summary>A winter bear on the floor at x (5 hit points): its body a trigger tagged "NPCPart".</summary>
-    public static WinterBear Bear(float x)
-    {
-        using (Engine.Layout())
-        {
-            GameObject go = Build.Object("Bear", null, typeof(CapsuleCollider2D), typeof(CharacterController2D), typeof(SkeletonAnimation), typeof(WinterBear));
-            go.transform.position = new Vector3(x, 1);
-            go.GetComponent<CapsuleCollider2D>().size = new Vector2(1.6f, 2);
-            var bear = go.GetComponent<WinterBear>();
-            bear.Controller = go.GetComponent<CharacterController2D>();
-            bear.Controller.platformMask = 1 << LayerMask.NameToLayer("Map");
-            bear.AnimationSystem = go.GetComponent<SkeletonAnimation>();
-            Box("Body", x, 1, 1.6f, 2, true, "NPCPart").AddComponent<NPCAdditionalPart>().transform.SetParent(go.transform, true);
-            return bear;
-        }
     }
 
     /// <summary>A block 2 high from x -8 to -4, the player standing on it at x -6.</summary>

@@ -159,7 +159,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void SwordCombo()
     {
-        var bear = Bear(1.8f);
+        var bear = EnemyScenery.Bear(1.8f, false);
         Press("Sword");
         Assert.Equal(StateID.CharacterFight, State);
         string first = Track();
@@ -203,7 +203,7 @@ public class PlayerTests : GameTest
         Assert.Equal(StateID.CharacterIdle, State);
         Assert.True(door == null);
 
-        var bear = Bear(6);
+        var bear = EnemyScenery.Bear(6, false);
         Press("Shoot");
         Frames(30);
         Assert.Equal(4, bear.HitPoints);
@@ -235,7 +235,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Stomp()
     {
-        var bear = Bear(-5);
+        var bear = EnemyScenery.Bear(-5, false);
         P.Transform.position = new Vector3(-5, 5);
         Until(() => P.Velocity.y > 1);
         Assert.Equal(StateID.CharacterJump, State);
@@ -249,7 +249,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void TouchingAnNpcFromTheSideCostsALife()
     {
-        Bear(-5);
+        EnemyScenery.Bear(-5, false);
         Input.SetAxis("Horizontal", -1);
         Until(() => P.Lives == 2);
         Assert.Equal(StateID.CharacterDmgd, State);

@@ -47,7 +47,6 @@ namespace Spine
         }
 
         public SkeletonData Data { get { return data; } }
-        public ExposedList<Bone> Bones { get { return bones; } }
         public ExposedList<Slot> Slots { get { return slots; } }
 
         /// <summary>Empty unless the host adds constraints (the data has none).</summary>

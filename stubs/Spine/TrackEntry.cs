@@ -37,14 +37,10 @@ namespace Spine
 
         public Animation Animation { get { return animation; } }
         public int TrackIndex { get { return trackIndex; } }
-        public bool Loop { get { return loop; } set { loop = value; } }
         public float TimeScale { get { return timeScale; } set { timeScale = value; } }
         public float Alpha { get { return alpha; } set { alpha = value; } }
         public float MixDuration { get { return mixDuration; } set { mixDuration = value; } }
         public float AttachmentThreshold { get { return attachmentThreshold; } set { attachmentThreshold = value; } }
-
-        /// <summary>Seconds this entry has played, scaled by its timeScale.</summary>
-        public float TrackTime { get { return trackTime; } set { trackTime = value; } }
 
         /// <summary>Whether the entry has played its animation through at least once.</summary>
         public bool IsComplete { get { return trackTime >= animation.Duration; } }

@@ -8,7 +8,5 @@ namespace UnityStandardAssets.ImageEffects
         /// <summary>How much of the previous frames stays in the picture.</summary>
         [Range(0f, 0.92f)]
         public float blurAmount = 0.8f;
-
-        public bool extraBlur;
     }
 }

@@ -17,13 +17,6 @@ namespace UnityEngine
         LinuxPlayer = 13,
     }
 
-    public enum SystemLanguage
-    {
-        English = 10,
-        Russian = 30,
-        Ukrainian = 38,
-    }
-
     public static class Application
     {
         public static bool isEditor { get { return false; } }

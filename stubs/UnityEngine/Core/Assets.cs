@@ -127,11 +127,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public bool HasProperty(string name)
-        {
-            return _floats.ContainsKey(name) || _colors.ContainsKey(name) || _vectors.ContainsKey(name);
-        }
-
         public float GetFloat(string name)
         {
             float value;

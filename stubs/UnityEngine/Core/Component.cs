@@ -192,15 +192,5 @@ namespace UnityEngine
         {
             invokes.RemoveAll(i => i.Key == methodName);
         }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invokes.Any(i => i.Key == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

@@ -78,7 +78,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Finish()
         {

@@ -38,11 +38,6 @@ namespace UnityEngine
 
         internal static int ActiveSceneHandle { get; private set; } = 1;
 
-        public static void SetFrameRate(float framesPerSecond)
-        {
-            Time.frameDelta = 1f / framesPerSecond;
-        }
-
         public static void SetScreenSize(int width, int height)
         {
             Screen.width = width;
@@ -588,7 +583,6 @@ namespace UnityEngine
                 _pendingDestroys.RemoveAll(d => d.Key.destroyed);
                 ActiveSceneHandle = _nextSceneHandle++;
                 _scenePaths[ActiveSceneHandle] = key.Contains("/") ? key : load.Key;
-                Time.levelLoadTime = Time.time;
                 using (Layout())
                 {
                     _scenes[key]();

@@ -138,18 +138,9 @@ namespace UnityEngine
             return _axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            float value = GetAxis(axisName);
-            return value > 0 ? 1f : value < 0 ? -1f : 0f;
-        }
-
-        public static bool GetButton(string buttonName) { return _buttons.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return _buttons.Contains(buttonName) && !_lastButtons.Contains(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return !_buttons.Contains(buttonName) && _lastButtons.Contains(buttonName); }
         public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key) && !_lastKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !_keys.Contains(key) && _lastKeys.Contains(key); }
 
         /// <summary>Any button or key that went down this frame.</summary>
         internal static bool anyPressThisFrame

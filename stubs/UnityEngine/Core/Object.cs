@@ -22,11 +22,6 @@ namespace UnityEngine
             set { _name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         internal static bool IsAlive(Object o)
         {
             return !ReferenceEquals(o, null) && !o.destroyed;

@@ -68,16 +68,6 @@ namespace UnityEngine
             return Values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         public static int GetInt(string key)
         {
             return GetInt(key, 0);
@@ -109,11 +99,6 @@ namespace UnityEngine
         {
             object value;
             return Values.TryGetValue(key, out value) && value is string s ? s : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value;
         }
 
         /// <summary>Writes every key to the file.</summary>

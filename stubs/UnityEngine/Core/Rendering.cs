@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -96,8 +95,6 @@ namespace UnityEngine
         }
 
         internal virtual Bounds LocalBoundsForDrawing { get { return localBounds; } }
-
-        public bool isVisible { get { return wasVisible; } }
     }
 
     public partial class SpriteRenderer : Renderer

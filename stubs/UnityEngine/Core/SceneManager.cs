@@ -24,13 +24,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return System.IO.Path.GetFileNameWithoutExtension(path); } }
 
-        public bool isLoaded { get { return handle != 0; } }
-
-        public bool IsValid()
-        {
-            return handle != 0;
-        }
-
         public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
         public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public override bool Equals(object other) { return other is Scene s && s.handle == handle; }

@@ -10,8 +10,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        internal static float levelLoadTime;
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
@@ -34,7 +32,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = realtimeSinceStartup = fixedTime = levelLoadTime = 0;
+            time = unscaledTime = realtimeSinceStartup = fixedTime = 0;
             frameCount = 0;
             _timeScale = 1f;
             fixedDeltaTime = 0.02f;

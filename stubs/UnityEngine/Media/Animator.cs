@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator (Unity engine): no controller is evaluated; it records the
-// states played and the triggers set, and runs the current state's time at its speed. A trigger
-// plays the state of its name. Clips are art: the host may give a state a length and animation
+// states played, and runs the current state's time at its speed. A trigger plays the state of its
+// name. Clips are art: the host may give a state a length and animation
 // events, which call the named method on the object's scripts as the state's time passes them,
 // and a default state that plays whenever the animator is enabled.
 using System;
@@ -29,8 +29,6 @@ namespace UnityEngine
 
         [NonSerialized]
         private readonly List<string> _playedStates = new List<string>();
-        [NonSerialized]
-        private readonly List<string> _triggers = new List<string>();
         [NonSerialized]
         private float _speed = 1f;
         [NonSerialized]
@@ -69,9 +67,6 @@ namespace UnityEngine
         {
             get { return _time / StateLength(CurrentState); }
         }
-
-        /// <summary>Host side: every trigger set, in order.</summary>
-        public IReadOnlyList<string> TriggersSet { get { return _triggers; } }
 
         /// <summary>Host side: gives a state its length and events (time in seconds, method name).</summary>
         public void SetClip(string state, float length, params KeyValuePair<float, string>[] events)
@@ -117,7 +112,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            _triggers.Add(name);
             if (ClipOf(name) != null)
             {
                 Play(name, -1, 0f);

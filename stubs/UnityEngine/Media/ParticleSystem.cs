@@ -88,8 +88,6 @@ namespace UnityEngine
                 _settings = settings;
             }
 
-            public int burstCount { get { return _settings.bursts.Length; } }
-
             public void SetBursts(Burst[] bursts)
             {
                 _settings.bursts = (Burst[])bursts.Clone();

@@ -25,12 +25,6 @@ namespace UnityEngine
         /// <summary>A body that is not simulated takes no part in physics, nor do its colliders.</summary>
         public bool simulated { get; set; } = true;
 
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
         /// <summary>Changes the velocity by force / mass, times the fixed step for ForceMode2D.Force.
         /// Only dynamic bodies respond.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)

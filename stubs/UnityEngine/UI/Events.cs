@@ -12,11 +12,6 @@ namespace UnityEngine.Events
         /// the copied hierarchy at the copies.</summary>
         private List<Delegate> _calls = new List<Delegate>();
 
-        public void RemoveAllListeners()
-        {
-            _calls.Clear();
-        }
-
         protected void AddCall(Delegate call)
         {
             _calls.Add(call);
@@ -48,11 +43,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke()
