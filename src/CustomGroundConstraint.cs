@@ -186,7 +186,7 @@ public class CustomGroundConstraint : SkeletonUtilityConstraint
                     // linked constraint already shifted its own by more than 0.1.
                     if (Mathf.Abs(Transform.InverseTransformPoint(additionalHit.point).y-_normalPos.y)>0.2f)
                     {
-                        if (AttachedAdditional==null||Mathf.Abs(AttachedAdditional.HitXDelta)>0.1f)
+                        if (AttachedAdditional==null||Mathf.Abs(AttachedAdditional.HitXDelta)<=0.1f)
                         {
                             hitX += XadditionalOffsetting* Mathf.Sign(FSMCharacterControl.Instance.Transform.localScale.x);
                             rayOrigin.x +=
@@ -263,7 +263,7 @@ public class CustomGroundConstraint : SkeletonUtilityConstraint
             bone.bone.Y =Transform.localPosition.y ;
         }
 
-        LastHitY = Transform.localPosition.y;
+        LastHitY = Transform.position.y;
         DoUpdate();
     }
 }

@@ -138,10 +138,12 @@ public class DarkWoodBossTests : GameTest
         Assert.True(RunUntil(() => _player.Fsm.CurrentStateID == StateID.CharacterSpit, 10));
         GameObject web = _player.Spit;
         Assert.Same(_player.Transform, web.transform.parent);
+        Spine.TrackEntry idle = _player.AnimationSystem.AnimationState.GetCurrent(0);
         Input.SetAxis("Horizontal", 1);
         Engine.RunSeconds(0.5f);
         Input.SetAxis("Horizontal", 0);
         Assert.Equal(ZoneX, _player.Transform.position.x, 3);
+        Assert.Same(idle, _player.AnimationSystem.AnimationState.GetCurrent(0));
         for (int hit = 0; hit < 3; hit++)
         {
             Input.SetButton("Sword", true);

@@ -306,6 +306,10 @@ public class PlayerTests : GameTest
         Assert.Equal(P.RunSpeed / 2, P.Velocity.x, 1);
 
         Input.SetAxis("Horizontal", 0);
+        Frames(20);
+        Input.SetAxis("Horizontal", 1);
+        Frames(5);
+        Input.SetAxis("Horizontal", 0);
         Frames(29);
         Assert.Equal(StateID.CharacterBoxHandle, State);
         Frames(2);
@@ -424,6 +428,7 @@ public class PlayerTests : GameTest
         Frames(30);
         Assert.Equal(speed, P.Velocity.x);
         Assert.Equal(x + speed / 2, P.Transform.position.x, 2);
+        Assert.Equal(0, P.Velocity.y, 2);
 
         Press("Jump");
         Assert.Equal(StateID.CharacterJumpIce, State);
@@ -500,6 +505,14 @@ public class PlayerTests : GameTest
         Assert.Equal(0.4f + 0.45f, P.RightLegIkConstraint.Transform.position.y, 3);
         Assert.Equal(0, P.LeftFootIkConstraint.Transform.position.y, 3);
         Assert.Equal(Scenes.StandHeight, P.Transform.position.y, 3);
+
+        // Over a ledge with a step below, the foot moves ahead, as its linked foot has not.
+        Platform();
+        P.Transform.position = new Vector3(-4.1f, 2 + Scenes.StandHeight);
+        P.RightFootIkConstraint.additionalCheckOffset = 3;
+        P.RightFootIkConstraint.AttachedAdditional = P.LeftFootIkConstraint;
+        Frames(1);
+        Assert.Equal(P.RightFootIkConstraint.XadditionalOffsetting, P.RightFootIkConstraint.HitXDelta, 3);
         NoExceptions();
     }
 

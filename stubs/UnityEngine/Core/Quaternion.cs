@@ -127,6 +127,8 @@ namespace UnityEngine
             return new Quaternion(c.x, c.y, c.z, 1 + dot).Normalized();
         }
 
+        public Quaternion normalized { get { return Normalized(); } }
+
         private Quaternion Normalized()
         {
             float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w);

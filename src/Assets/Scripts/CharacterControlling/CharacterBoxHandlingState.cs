@@ -50,6 +50,7 @@ namespace Assets.Scripts.CharacterControlling
                 // Any nonzero input becomes a fixed half step, so push speed does not depend on
                 // stick tilt: 0.3 and 1.0 both give 0.5.
                 num = Mathf.Sign(_input) / 2f;
+                _stayTime = 0f;
             }
             else
             {

@@ -34,7 +34,7 @@ namespace Assets.Scripts.CharacterControlling
             }
 
             // After the cooldown has passed, fall back to the looping idle animation.
-            if (UnityEngine.Time.time - _lastHitTime > 0.3f && !_character.AnimationSystem.AnimationName.Equals("Idle"))
+            if (UnityEngine.Time.time - _lastHitTime > 0.3f && !_character.AnimationSystem.AnimationName.Equals("01_idle"))
             {
                 _character.AnimationSystem.AnimationState.SetAnimation(0, "01_idle", true);
             }

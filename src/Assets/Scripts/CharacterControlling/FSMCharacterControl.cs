@@ -706,7 +706,7 @@ namespace Assets.Scripts.CharacterControlling {
 
             // Side blocks set by other objects zero the speed toward the blocked side.
             if ((Velocity.x > 0.2f && !CanMoveRight) ||
-                (Velocity.x < 0.2f && !CanMoveLeft)) {
+                (Velocity.x < -0.2f && !CanMoveLeft)) {
                 Velocity.x = 0f;
             }
 
@@ -758,9 +758,10 @@ namespace Assets.Scripts.CharacterControlling {
                 (Velocity.x < 0f && !CanMoveLeft)) {
                 Velocity.x = 0f;
             }
-            // Unlike Move, the controller's result is not copied back into Velocity, so the
-            // sliding speed carries over between frames.
+            // Unlike Move, only the vertical speed is copied back from the controller, so the
+            // sliding speed carries over between frames while the ground stops the fall.
             Controller.move(Velocity * Time.deltaTime);
+            Velocity.y = Controller.velocity.y;
         }
 
         public IEnumerator IceInertiaSpeedAdjuster() {
@@ -961,7 +962,7 @@ namespace Assets.Scripts.CharacterControlling {
             if (col.CompareTag("Elevator")) {
                 // The character stays attached while the elevator still reports more than one
                 // contact with its collider.
-                var arr = new Collider2D[1];
+                var arr = new Collider2D[2];
                 arr[0] = Controller.CapsuleCollider;
                 if(col.GetContacts(arr) > 1) {
                     return;

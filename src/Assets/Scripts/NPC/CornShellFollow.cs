@@ -32,7 +32,7 @@ namespace Assets.Scripts.NPC
                 Vector3.MoveTowards(Transform.position, TargetVector, Time.deltaTime * smoothDampTime);
             var rot = Quaternion.LookRotation((TargetVector - Transform.position).normalized);
             rot.y = 0;
-            Transform.rotation = rot;
+            Transform.rotation = rot.normalized;
             // Distance is measured in the XY plane only, so depth is ignored; DmgHolder must be
             // assigned or this throws when the target is reached.
             if (Vector2.Distance(Transform.position, TargetVector) < 0.1f)
