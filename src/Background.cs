@@ -189,7 +189,7 @@ public class Background : MonoBehaviour
   {
     if(Camera.main.orthographic)
     {
-      Vector2 extents = new Vector2(MaxCameraSize*Screen.width/Screen.height, Camera.main.orthographicSize);
+      Vector2 extents = new Vector2(MaxCameraSize*Screen.width/Screen.height, MaxCameraSize);
       return extents;
     }
     Debug.LogError("Camera is not orthographic!",Camera.main);

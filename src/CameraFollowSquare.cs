@@ -152,7 +152,7 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
 
 	void Update () 
     {
-        if (_isEventing || _lookingAtArea || MovementBlocked) return;
+        if (_isEventing || _isShaking || _lookingAtArea || MovementBlocked) return;
         UpdateBoundsPosition();
 	    UpdateCameraPosition();
 
@@ -460,6 +460,8 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
 
     bool isRunning = false;
 
+    bool _isShaking;
+
     public bool smooth;
 
     public bool BlurOnNpcHit;
@@ -531,9 +533,9 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
             _blur.enabled = true;
             _blur.blurAmount = blurAmount;
         }
-        // A positional shake sets _isEventing, which stops Update from following while it runs.
+        // A positional shake sets _isShaking, which stops Update from following while it runs.
         if (!zShake)
-        _isEventing = true;
+        _isShaking = true;
         if (!zShake)
         {
             // A positional shake uses a sixth of the requested strength.
@@ -593,7 +595,7 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
             yield return new WaitForFixedUpdate();
         }
         if (!zShake)
-        _isEventing = false;
+        _isShaking = false;
         else
             Transform.eulerAngles = Vector3.zero;
         if (blur)

@@ -20,11 +20,11 @@ public class CheckpointHolder : MonoBehaviour
         if (InfoLoadManager.Instance.CurrentChapter == 4)
         {
             AttachedSpineAnimation.AnimationState.SetAnimation(1, "Smoke", true).timeScale = 4;
-            // Fires for any track's ending; _activated makes the switch to idle happen once per
+            // Fires for any track's completion; track 0's activation switches to idle, once per
             // activation.
-            AttachedSpineAnimation.AnimationState.End += delegate (TrackEntry a)
+            AttachedSpineAnimation.AnimationState.Complete += delegate (TrackEntry a)
             {
-                if (_activated)
+                if (_activated && a.TrackIndex == 0)
                 {
                     AttachedSpineAnimation.AnimationState.SetAnimation(0, "03 - active_idle", true);
                     _activated = false;

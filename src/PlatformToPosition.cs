@@ -25,7 +25,8 @@ public class PlatformToPosition : MonoBehaviour
             if (startPosition.x!=moveTo.x&&startPosition.y!=moveTo.y)
             {
                 Transform.position = new Vector3(Mathf.Lerp(startPosition.x, moveTo.x, timer/t),
-                    Mathf.Lerp(startPosition.y, moveTo.y, (Mathf.Sin(timer/t* Mathf.PI / 2)+timer/t)/2));    
+                    Mathf.Lerp(startPosition.y, moveTo.y, (Mathf.Sin(timer/t* Mathf.PI / 2)+timer/t)/2),
+                    Mathf.Lerp(startPosition.z, moveTo.z, timer/t));    
             }
             else
             {

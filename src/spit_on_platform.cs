@@ -31,8 +31,8 @@ public class spit_on_platform : MonoBehaviour
     private bool taken;
     void Update()
     {
-        // When the player's lives change, the trap counts the player as hit and lets go.
-        if (_playerhp != FSMCharacterControl.Instance.Lives&& _alive)
+        // When the held player's lives change, the trap counts the player as hit and lets go.
+        if (_playerhp != FSMCharacterControl.Instance.Lives&& _alive && taken)
         {
             // Unparents itself so the disappear animation stays where it is.
             transform.SetParent(null);
@@ -64,6 +64,7 @@ public class spit_on_platform : MonoBehaviour
             FSMCharacterControl.Instance.Spit = gameObject;
             FSMCharacterControl.Instance.SetTransition(Transition.CharacterSpit);    
         }
+        _playerhp = FSMCharacterControl.Instance.Lives;
         taken = true;
         _playerTaken = true;
     }
@@ -89,6 +90,7 @@ public class spit_on_platform : MonoBehaviour
                     FSMCharacterControl.Instance.SetTransition(Transition.CharacterIdle);
                     transform.SetParent(null);
                     _alive = false;
+                    taken = false;
                     AnimationSystem.AnimationState.SetAnimation(0, "disappear",false);
                 }
                 else

@@ -167,6 +167,24 @@ public class DarkWoodBossTests : GameTest
     }
 
     [Fact]
+    public void AWebThatHasNotCaughtThePlayerStaysWhenThePlayerIsHurt()
+    {
+        GameObject web = Object.Instantiate(_boss.SpitPrefab, new Vector3(PlatformX(2), 0.5f, 0), Quaternion.identity);
+        Engine.RunFrame();
+        _player.ApplyDamage(1);
+        Engine.RunFrame();
+        Assert.Equal(StateID.CharacterDmgd, _player.Fsm.CurrentStateID);
+        Assert.NotEqual("disappear", web.GetComponent<spit_on_platform>().AnimationSystem.AnimationName);
+
+        Engine.RunSeconds(2);
+        Place(PlatformX(2));
+        Assert.True(RunUntil(() => _player.Fsm.CurrentStateID == StateID.CharacterSpit, 1));
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(StateID.CharacterSpit, _player.Fsm.CurrentStateID);
+        NoExceptions();
+    }
+
+    [Fact]
     public void Darkness()
     {
         Fight(-1);

@@ -173,6 +173,18 @@ public class LivesTests : GameTest
     }
 
     [Fact]
+    public void ACheckpointInTheFourthChapterGoesIdleAfterItsActivation()
+    {
+        StartLevel(4, 1);
+        RunTo(8.5f);
+        var state = GameObject.Find("Checkpoint").GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;
+        Assert.Equal("02 - activation", state.GetCurrent(0).animation.name);
+        Engine.RunSeconds(1.1f);
+        Assert.Equal("03 - active_idle", state.GetCurrent(0).animation.name);
+        NoExceptions();
+    }
+
+    [Fact]
     public void DarkZones()
     {
         StartLevel(1, 1, 1, () =>
