@@ -78,7 +78,10 @@ public class GALRORENButtonController : MonoBehaviour, IPointerEnterHandler, IPo
         }
         else
         {
+            // The reset also unsubscribes the input-device handlers, so they are subscribed again.
             OnDisable();
+            galrorenControllerPC.controllerJoystick += SetJoystickHints;
+            galrorenControllerPC.controllerKeyboard += SetKeyboardHints;
         }
 
         // Set after the scales are recorded; a highlight that runs before this point has no
@@ -214,7 +217,11 @@ public class GALRORENButtonController : MonoBehaviour, IPointerEnterHandler, IPo
 
     public void OnPointerEnter(PointerEventData eventData) => OnActive();
 
-    public void OnPointerExit(PointerEventData eventData)=>OnDeactive();
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        // The selected button keeps its highlight.
+        if (EventSystem.current.currentSelectedGameObject != gameObject) OnDeactive();
+    }
 
     private void OnEnable()
     {

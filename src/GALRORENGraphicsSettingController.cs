@@ -167,12 +167,14 @@ public class GALRORENGraphicsSettingController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only flips the pending flag; the screen mode changes in ApplyChanges.
+    /// Only flips the pending flag and shows that mode's resolution; the screen mode changes in
+    /// ApplyChanges.
     /// </summary>
     public void ChangeFullScreenMode()
     {
         isFullScreen = !isFullScreen;
         SetFullScreenModeText();
+        AssignResolutionText();
     }
 
     public void GetStartFullScreen()
@@ -184,6 +186,7 @@ public class GALRORENGraphicsSettingController : MonoBehaviour
     {
         isFullScreen = startFullScreen;
         SetFullScreenModeText();
+        AssignResolutionText();
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Experimental.UIElements;
+using UnityEngine.UI;
 
 [RequireComponent(typeof(Button))]
 public class UICustomButton : MonoBehaviour ,IPointerEnterHandler

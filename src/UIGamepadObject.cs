@@ -92,7 +92,8 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 		foreach (Image image in imagesToSaturate)
 		{
 			// Each image gets its own material instance so changing _Brightness highlights only
-			// this item, not every image sharing the shader.
+			// this item, not every image sharing the shader; a later Init replaces the one before.
+			if (_inited) Destroy(image.material);
 			image.material = new Material(Shader.Find("Custom/UI-Saturated"));
 		}
 		// Only the item whose Index matches the current roadmap's selection starts highlighted.

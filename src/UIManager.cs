@@ -418,6 +418,7 @@ public class UIManager : MonoBehaviour {
     // открытие окошка, предупреждающего о том, что еще не пройдена предыдущая глава
     public void LockClick()
     {
+        _previousState = _currentState;
         _currentState = MainMenuStates.Confirming;
         WrongChapterPopup.SetActive(true);
 

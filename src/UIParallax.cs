@@ -37,8 +37,8 @@ public class UIParallax : MonoBehaviour
             // deeper layers. Because they are relative to the current position, the layers drift
             // until clamped rather than returning to centre.
             _frontUpdate = new Vector2(Front.anchoredPosition.x + Input.gyro.rotationRate.y * 40, Front.anchoredPosition.y + Input.gyro.rotationRate.x * 40);
-            _halfedFrontUpdate = new Vector2(HalfedFront.anchoredPosition.x + Input.gyro.rotationRate.y * 20, HalfedFront.anchoredPosition.y + Input.gyro.rotationRate.x * 20) * 0.75f;
-            _backUpdate = new Vector2(Back.anchoredPosition.x + Input.gyro.rotationRate.y * 10, Back.anchoredPosition.y + Input.gyro.rotationRate.x * 10) * 0.5f;
+            _halfedFrontUpdate = new Vector2(HalfedFront.anchoredPosition.x + Input.gyro.rotationRate.y * 20 * 0.75f, HalfedFront.anchoredPosition.y + Input.gyro.rotationRate.x * 20 * 0.75f);
+            _backUpdate = new Vector2(Back.anchoredPosition.x + Input.gyro.rotationRate.y * 10 * 0.5f, Back.anchoredPosition.y + Input.gyro.rotationRate.x * 10 * 0.5f);
         }
         // для всех остальных - мышью
         else

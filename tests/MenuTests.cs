@@ -167,6 +167,10 @@ public class MenuTests : GameTest
         Engine.RunSeconds(0.3f);
         Assert.False(Ui.WrongChapterPopup.activeSelf);
         Assert.Equal(MainMenuStates.Chapter, Ui._currentState);
+        Ui.LockClick();
+        Click("ChapterOkButton");
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(MainMenuStates.Chapter, Ui._currentState);
 
         RestartWith(1, 3, 3, 3, 3, 3, 3, 2);
         Assert.Equal("20", Ui.SoulsCounter.transform.Find("Count").GetComponent<Text>().text);

@@ -133,6 +133,7 @@ public class SettingsTests : GameTest
 
         Click("FullscreenRow");
         Click("FullscreenNext");
+        Assert.Equal("1920 x 1080", screen.resolutionText.text);
         Click("QualityNext");
         Assert.Equal("Выкл", screen.fullScreenText.text);
         Assert.Equal("Низкое", quality.text);
