@@ -195,10 +195,10 @@ namespace Assets.Scripts.NPC
         float lostTime;
 
         //--------------------------------------------------------------------------
-        public WastelandGolemLargeChaseState(Wasteland_Golem_Large np)
+        public WastelandGolemLargeChaseState(Wasteland_Golem_Large golem)
         {
             stateID = StateID.ChasingPlayer;
-            _golem = np;
+            _golem = golem;
         }
 
         //--------------------------------------------------------------------------

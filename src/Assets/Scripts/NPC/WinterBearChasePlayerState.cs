@@ -15,10 +15,10 @@ namespace Assets.Scripts.NPC
         private float lostTime;
         private bool _wasAlarmed;
 
-        public WinterBearChasePlayerState(WinterBear np)
+        public WinterBearChasePlayerState(WinterBear bear)
         {
             stateID = StateID.ChasingPlayer;
-            npc = np;
+            npc = bear;
         }
 
         public override void Reason()
