@@ -276,9 +276,9 @@ namespace Assets.Scripts.NPC
                 // Blocking movement and turning on the damage parts together keeps the hit active
                 // for the whole swing.
                 _golem.MovementBlocked = true;
-                foreach (var itr in _golem.DamageParts)
+                foreach (var part in _golem.DamageParts)
                 {
-                    itr.SetActive();
+                    part.SetActive();
                 }
             }
         }
@@ -289,9 +289,9 @@ namespace Assets.Scripts.NPC
             // This halving pairs with the doubling in DoBeforeEntering, so RunSpeed returns to its
             // base after every chase. Changing one without the other makes the speed drift.
             _golem.RunSpeed /= 2;
-            foreach (var itr in _golem.DamageParts)
+            foreach (var part in _golem.DamageParts)
             {
-                itr.SetInactive();
+                part.SetInactive();
             }
             HitSequenceStarted = true;
         }
@@ -360,16 +360,16 @@ namespace Assets.Scripts.NPC
                 _golem.SoundEvent.Invoke("Death", false, 0, 0);
 
                 // Colliders are disabled so the corpse can no longer be hit or collide.
-                foreach (var itr in _golem.GetComponents<Collider2D>())
+                foreach (var collider in _golem.GetComponents<Collider2D>())
                 {
-                    itr.enabled = false;
+                    collider.enabled = false;
                 }
-                foreach (var itr in _golem.DamageParts)
+                foreach (var part in _golem.DamageParts)
                 {
                     // Untagging and disabling the damage parts stops the body from hurting the
                     // player after death.
-                    itr.tag = "Untagged";
-                    itr.enabled = false;
+                    part.tag = "Untagged";
+                    part.enabled = false;
                 }
             }
             // The timer is stamped last, in both branches, and it sets the start of the 0.3 second
