@@ -310,8 +310,8 @@ namespace Assets.Scripts.NPC
 
 				// Eye constraints are turned off so the lasers aim at the platform instead of
 				// tracking the player.
-				foreach (var bone in EyeConstraints)
-					bone.enabled = false;
+				foreach (var constraint in EyeConstraints)
+					constraint.enabled = false;
 			}
 			else if (entry.animation.name.Contains("attack_eyes"))
 			{
@@ -324,8 +324,8 @@ namespace Assets.Scripts.NPC
 				AnimationSystem.AnimationState.SetAnimation(0, "idle", true);
 				foreach (var bone in EyeBones)
 					bone.mode = SkeletonUtilityBone.Mode.Follow;
-				foreach (var bone in EyeConstraints)
-					bone.enabled = true;
+				foreach (var constraint in EyeConstraints)
+					constraint.enabled = true;
 			}
 			else if (entry.trackIndex == 2)
 			{

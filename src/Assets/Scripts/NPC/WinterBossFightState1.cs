@@ -39,8 +39,8 @@ namespace Assets.Scripts.NPC
 
 		public override void DoBeforeEntering()
 		{
-			foreach (var bone in _boss.EyeConstraints)
-				bone.enabled = true;
+			foreach (var constraint in _boss.EyeConstraints)
+				constraint.enabled = true;
 			_boss.IsAttacking = false;
 			// The attack timer restarts on entry, so the first attack comes VulnarableDelay after
 			// this phase begins.

@@ -37,8 +37,8 @@ namespace Assets.Scripts.NPC
 
 		public override void DoBeforeEntering()
 		{
-			foreach (var bone in _boss.EyeConstraints)
-				bone.enabled = true;
+			foreach (var constraint in _boss.EyeConstraints)
+				constraint.enabled = true;
 			_boss.IsAttacking = false;
 			// Resetting the timer and the vulnerability on entry cancels any vulnerable window
 			// carried over from the previous phase.

@@ -37,8 +37,8 @@ namespace Assets.Scripts.NPC
 
 		public override void DoBeforeEntering()
 		{
-			foreach (var bone in _boss.EyeConstraints)
-				bone.enabled = true;
+			foreach (var constraint in _boss.EyeConstraints)
+				constraint.enabled = true;
 			_boss.IsAttacking = false;
 			// Re-entering this phase from a checkpoint also restarts the attack cycle.
 			_boss.LastAttackTime = Time.time;
