@@ -71,18 +71,18 @@ namespace Assets.Scripts.CharacterControlling
             }
             // When input points away from the facing and a wall lies within 1 unit behind, pulling
             // is blocked so the hero is not pressed into the wall.
-            if (Mathf.Sign(_character.Transform.lossyScale.x) != Mathf.Sign(_input) && (bool)Physics2D.Raycast(_character.Transform.position, Vector2.left * Mathf.Sign(_character.Transform.lossyScale.x), 1f, _character.Controller.platformMask))
+            if (Mathf.Sign(_character.Transform.lossyScale.x) != Mathf.Sign(_input) && Physics2D.Raycast(_character.Transform.position, Vector2.left * Mathf.Sign(_character.Transform.lossyScale.x), 1f, _character.Controller.platformMask))
             {
                 return;
             }
-            LayerMask layerMask = (int)(1 << LayerMask.NameToLayer("Map"));
+            LayerMask layerMask = 1 << LayerMask.NameToLayer("Map");
             // A 0.01-unit probe from the crate's bottom edge on the leading side; dividing the
             // width by 1.9 rather than 2 starts it just outside the collider.
-            if (_input > 0f && _character.BoxToMove.Transform.position.x > _character.Transform.position.x && (bool)Physics2D.Raycast(new Vector2(_character.BoxToMove.Transform.position.x, _character.BoxToMove.HardCollider.bounds.min.y) + Vector2.right * _character.BoxToMove.HardCollider.size.x * _character.BoxToMove.Transform.lossyScale.x / 1.9f + _character.BoxToMove.HardCollider.offset.x * Vector2.right, Vector2.right, 0.01f, layerMask))
+            if (_input > 0f && _character.BoxToMove.Transform.position.x > _character.Transform.position.x && Physics2D.Raycast(new Vector2(_character.BoxToMove.Transform.position.x, _character.BoxToMove.HardCollider.bounds.min.y) + Vector2.right * _character.BoxToMove.HardCollider.size.x * _character.BoxToMove.Transform.lossyScale.x / 1.9f + _character.BoxToMove.HardCollider.offset.x * Vector2.right, Vector2.right, 0.01f, layerMask))
             {
                 return;
             }
-            if (_input < 0f && _character.BoxToMove.Transform.position.x < _character.Transform.position.x && (bool)Physics2D.Raycast(new Vector2(_character.BoxToMove.Transform.position.x, _character.BoxToMove.HardCollider.bounds.min.y) + Vector2.left * _character.BoxToMove.HardCollider.size.x * _character.BoxToMove.Transform.lossyScale.x / 1.9f + _character.BoxToMove.HardCollider.offset.x * Vector2.right, Vector2.left, 0.01f, layerMask))
+            if (_input < 0f && _character.BoxToMove.Transform.position.x < _character.Transform.position.x && Physics2D.Raycast(new Vector2(_character.BoxToMove.Transform.position.x, _character.BoxToMove.HardCollider.bounds.min.y) + Vector2.left * _character.BoxToMove.HardCollider.size.x * _character.BoxToMove.Transform.lossyScale.x / 1.9f + _character.BoxToMove.HardCollider.offset.x * Vector2.right, Vector2.left, 0.01f, layerMask))
             {
                 return;
             }
@@ -94,7 +94,7 @@ namespace Assets.Scripts.CharacterControlling
                 _character.OnBoxedMoveDelegate(num);
             }
             // The delegate may clear BoxToMove, so it is checked again after the call.
-            if (!(_character.BoxToMove == null))
+            if (_character.BoxToMove != null)
             {
                 if (x != _character.BoxToMove.Transform.position.x)
                 {

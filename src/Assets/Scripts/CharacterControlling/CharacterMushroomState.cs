@@ -31,7 +31,7 @@ namespace Assets.Scripts.CharacterControlling
                 _character.SetTransition(Transition.CharacterJump);
                 return;
             }
-            LayerMask layerMask = (int)(1 << LayerMask.NameToLayer("Map"));
+            LayerMask layerMask = 1 << LayerMask.NameToLayer("Map");
             // Diagonal up and forward relative to facing, unnormalised, so 0.85 length covers
             // about 0.6 units on each axis.
             Vector2 direction = Vector2.right * Mathf.Sign(_character.Transform.lossyScale.x) + Vector2.up;
@@ -39,7 +39,7 @@ namespace Assets.Scripts.CharacterControlling
             RaycastHit2D middleHit = Physics2D.Raycast(new Vector2(_character.Transform.position.x, (_character.Controller.CapsuleCollider.bounds.min.y + _character.Controller.CapsuleCollider.bounds.max.y) / 2f + 0.2f), direction, 0.85f, layerMask);
             RaycastHit2D headHit = Physics2D.Raycast(new Vector2(_character.Transform.position.x, _character.Controller.CapsuleCollider.bounds.max.y + 0.6f), direction, 0.85f, layerMask);
             // A hit at the middle of the body counts when the feet ray misses.
-            if ((bool)middleHit && !wallHit)
+            if (middleHit && !wallHit)
             {
                 wallHit = middleHit;
             }
@@ -53,7 +53,7 @@ namespace Assets.Scripts.CharacterControlling
             // within one cell.
             RaycastHit2D ledgeHit = Physics2D.Raycast(wallHit.point + Vector2.up * _character.Map.CellSize.y * 1.75f + 0.1f * _character.Transform.lossyScale.x * Vector2.right, Vector2.down, _character.Map.CellSize.y, layerMask);
             // A zero-length cast at capsule height above the ledge top checks for room to stand.
-            if ((bool)ledgeHit && !Physics2D.Raycast(ledgeHit.point + Vector2.up * _character.Controller.CapsuleCollider.size.y, Vector2.zero, 0f, layerMask))
+            if (ledgeHit && !Physics2D.Raycast(ledgeHit.point + Vector2.up * _character.Controller.CapsuleCollider.size.y, Vector2.zero, 0f, layerMask))
             {
                 // Offset aligning the climb clip with the ledge; the animation update applies the
                 // first frame before the state change.
