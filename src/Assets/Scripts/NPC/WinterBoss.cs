@@ -203,12 +203,12 @@ namespace Assets.Scripts.NPC
 				yield return new WaitForEndOfFrame();
 			}
 
-			var col2 = new Color(0f, 0f, 0f, 1f);
+			var black = new Color(0f, 0f, 0f, 1f);
 			foreach (var slot in AnimationSystem.skeleton.Slots)
 			{
-				slot.r2 = col2.r;
-				slot.g2 = col2.g;
-				slot.b2 = col2.b;
+				slot.r2 = black.r;
+				slot.g2 = black.g;
+				slot.b2 = black.b;
 			}
 
 			_whitey = false;
