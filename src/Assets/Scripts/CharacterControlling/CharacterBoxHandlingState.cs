@@ -44,12 +44,12 @@ namespace Assets.Scripts.CharacterControlling
         public override void Act()
         {
             _input = CnControls.CnInputManager.GetAxis("Horizontal");
-            float num = 0f;
+            float step = 0f;
             if (_input != 0f)
             {
                 // Any nonzero input becomes a fixed half step, so push speed does not depend on
                 // stick tilt: 0.3 and 1.0 both give 0.5.
-                num = Mathf.Sign(_input) / 2f;
+                step = Mathf.Sign(_input) / 2f;
                 _stayTime = 0f;
             }
             else
@@ -91,20 +91,20 @@ namespace Assets.Scripts.CharacterControlling
             float x = _character.BoxToMove.Transform.position.x;
             if (_character.OnBoxedMoveDelegate != null)
             {
-                _character.OnBoxedMoveDelegate(num);
+                _character.OnBoxedMoveDelegate(step);
             }
             // The delegate may clear BoxToMove, so it is checked again after the call.
             if (_character.BoxToMove != null)
             {
                 if (x != _character.BoxToMove.Transform.position.x)
                 {
-                    _character.Move(num);
+                    _character.Move(step);
                 }
-                if (num != 0f)
+                if (step != 0f)
                 {
                     // scale is the facing captured on entry: input in that direction pushes, input
                     // against it pulls.
-                    if (Mathf.Sign(scale) == Mathf.Sign(num) && (!_character.AnimationSystem.AnimationName.Contains("14") || _character.AnimationSystem.timeScale == 0f))
+                    if (Mathf.Sign(scale) == Mathf.Sign(step) && (!_character.AnimationSystem.AnimationName.Contains("14") || _character.AnimationSystem.timeScale == 0f))
                     {
                         _character.AnimationSystem.AnimationState.SetAnimation(0, "14_box_push", loop: true);
                         if (!_isMoving)
@@ -114,7 +114,7 @@ namespace Assets.Scripts.CharacterControlling
                             _character.SoundLoopEvent.Invoke(GetBoxPushingNameSound(), true);
                         }
                     }
-                    else if (Mathf.Sign(scale) != Mathf.Sign(num) && (!_character.AnimationSystem.AnimationName.Contains("15") || _character.AnimationSystem.timeScale == 0f))
+                    else if (Mathf.Sign(scale) != Mathf.Sign(step) && (!_character.AnimationSystem.AnimationName.Contains("15") || _character.AnimationSystem.timeScale == 0f))
                     {
                         _character.AnimationSystem.AnimationState.SetAnimation(0, "15_box_pull", loop: true);
                         if (!_isMoving)

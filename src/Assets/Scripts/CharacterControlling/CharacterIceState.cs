@@ -61,8 +61,8 @@ namespace Assets.Scripts.CharacterControlling
             }
             else
             {
-                Spine.TrackEntry current2 = _character.AnimationSystem.AnimationState.GetCurrent(1);
-                if (current2 != null && current2.animation != null && current2.animation.name.Equals("19_hit_legs_only"))
+                Spine.TrackEntry current = _character.AnimationSystem.AnimationState.GetCurrent(1);
+                if (current != null && current.animation != null && current.animation.name.Equals("19_hit_legs_only"))
                 {
                     _character.AnimationSystem.AnimationState.ClearTrack(1);
                 }

@@ -59,9 +59,9 @@ namespace Assets.Scripts.CharacterControlling
         public override void Act()
         {
             _timeLiana += Time.deltaTime;
-            Vector3 vector = new Vector3(CnControls.CnInputManager.GetAxis("Horizontal"), CnControls.CnInputManager.GetAxis("Vertical"));
+            Vector3 input = new Vector3(CnControls.CnInputManager.GetAxis("Horizontal"), CnControls.CnInputManager.GetAxis("Vertical"));
             // A 0.05 dead zone on the vertical axis keeps stick drift from moving the hero.
-            if (vector.y < -0.05f)
+            if (input.y < -0.05f)
             {
                 // Any downward move re-enables climbing up after the top limit was hit.
                 _canMoveUp = true;
@@ -79,7 +79,7 @@ namespace Assets.Scripts.CharacterControlling
                     }
                 }
             }
-            else if (vector.y > 0.05f)
+            else if (input.y > 0.05f)
             {
                 if (!_canMoveUp)
                 {
