@@ -34,9 +34,9 @@ namespace Assets.Scripts.NPC
             _onReload = false;
             _time = Time.time;
             _npc.WatchConstraint.IsActive = true;
-            var setAnimation = _npc.AnimationSystem.AnimationState.SetAnimation(1, "03 - Shooting", false);
-            setAnimation.AttachmentThreshold = 1;
-            setAnimation.MixDuration = 0;
+            var entry = _npc.AnimationSystem.AnimationState.SetAnimation(1, "03 - Shooting", false);
+            entry.AttachmentThreshold = 1;
+            entry.MixDuration = 0;
             // The ride counter is reset every time a shooting phase begins.
             _npc.RidesCount = 0;
         }

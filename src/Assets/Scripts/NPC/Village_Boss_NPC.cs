@@ -348,9 +348,9 @@ namespace Assets.Scripts.NPC
         {
             AnimationSystem.AnimationState.SetAnimation(1, "01-Idle", true);
             yield return new WaitForSeconds(TurnOutDelay);
-            var setAnimation = AnimationSystem.AnimationState.SetAnimation(1, "03 - Shooting", false);
-            setAnimation.AttachmentThreshold = 1;
-            setAnimation.MixDuration = 0;
+            var entry = AnimationSystem.AnimationState.SetAnimation(1, "03 - Shooting", false);
+            entry.AttachmentThreshold = 1;
+            entry.MixDuration = 0;
         }
 
         private float _lastDamage;
@@ -367,9 +367,9 @@ namespace Assets.Scripts.NPC
             _lastDamage = Time.time;
             UIController.Instance.UpdateBossHpIndicator();
             SoundEvent.Invoke("Hurt_", true, 1, 3);
-            var setAnimation = AnimationSystem.AnimationState.SetAnimation(2, "09 - Damage", false);
-            setAnimation.AttachmentThreshold = 1;
-            setAnimation.MixDuration = 0;
+            var entry = AnimationSystem.AnimationState.SetAnimation(2, "09 - Damage", false);
+            entry.AttachmentThreshold = 1;
+            entry.MixDuration = 0;
             // Death plays on track 1 and the actual fall-apart happens later through the Death
             // animation event; the white flash still starts below on the killing hit.
             if (HitPoints <= 0)
@@ -508,9 +508,9 @@ namespace Assets.Scripts.NPC
                 Mathf.Abs(FSMCharacterControl.Instance.Transform.position.y - Transform.position.y) < 3)
             {
                 CurrentlyOnRade = true;
-                var setAnimation = AnimationSystem.AnimationState.SetAnimation(3, "12 - New Raid", false);
-                setAnimation.AttachmentThreshold = 1;
-                setAnimation.MixDuration = 0;
+                var entry = AnimationSystem.AnimationState.SetAnimation(3, "12 - New Raid", false);
+                entry.AttachmentThreshold = 1;
+                entry.MixDuration = 0;
             }
         }
 
