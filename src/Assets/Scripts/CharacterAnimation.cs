@@ -188,19 +188,19 @@ namespace Assets.Scripts
                             // Random.Range with ints excludes the upper bound, so this picks
                             // variant 1 or 2; the Final_Hit roll (1, 4) picks 1 to 3. The same
                             // number is passed to the effect so its clip matches the body clip.
-                            int num2 = UnityEngine.Random.Range(1, 3);
-                            AddFxToQueue(Enums.Animations.Second_Hit, num2);
-                            Animator.Play("Second_Hit" + num2);
+                            int secondHitVariant = UnityEngine.Random.Range(1, 3);
+                            AddFxToQueue(Enums.Animations.Second_Hit, secondHitVariant);
+                            Animator.Play("Second_Hit" + secondHitVariant);
                             break;
                         case 3:
-                            int num3 = UnityEngine.Random.Range(1, 3);
-                            AddFxToQueue(Enums.Animations.Third_Hit, num3);
-                            Animator.Play("Third_Hit" + num3);
+                            int thirdHitVariant = UnityEngine.Random.Range(1, 3);
+                            AddFxToQueue(Enums.Animations.Third_Hit, thirdHitVariant);
+                            Animator.Play("Third_Hit" + thirdHitVariant);
                             break;
                         case 4:
-                            int num4 = UnityEngine.Random.Range(1, 4);
-                            AddFxToQueue(Enums.Animations.Final_Hit, num4);
-                            Animator.Play("Final_Hit" + num4);
+                            int finalHitVariant = UnityEngine.Random.Range(1, 4);
+                            AddFxToQueue(Enums.Animations.Final_Hit, finalHitVariant);
+                            Animator.Play("Final_Hit" + finalHitVariant);
                             break;
                         case 5:
                             AddFxToQueue(Enums.Animations.First_Hit);
@@ -427,11 +427,11 @@ namespace Assets.Scripts
                         {
                             fxAnimator.Play("Final_Hit" + id);
                         }
-                        var num = Random.Range(1, 3);
+                        var shockWaveVariant = Random.Range(1, 3);
                         // After a variant 2 final hit the shockwave gets -1, so its object is
                         // spawned but stays blank; variants 1 and 3 show ShockWave1 or ShockWave2.
-                        if (id == 2) num = -1;
-                        AddFxToQueue(Enums.Animations.ShockWave, num);
+                        if (id == 2) shockWaveVariant = -1;
+                        AddFxToQueue(Enums.Animations.ShockWave, shockWaveVariant);
                         break;
                     case Enums.Animations.ShockWave:
                         yield return new WaitForSeconds(.35f);
