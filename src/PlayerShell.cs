@@ -40,18 +40,18 @@ public class PlayerShell : MonoBehaviour
                 if (npc.Type!=NPCtype.Person)
                 {
                     // The hit effect is placed at z = -3.
-                    GameObject obj = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
+                    GameObject hitEffect = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
                         Quaternion.identity);
-                    obj.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Hit;
+                    hitEffect.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Hit;
                     
                     npc.ApplyDamageWithDelay(1, 0f);
                     
                 }
                 else
                 {
-                    GameObject obj = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
+                    GameObject hitEffect = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
                         Quaternion.identity);
-                    obj.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Shield;
+                    hitEffect.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Shield;
                 }
                 
                 Destroy(gameObject);
@@ -71,9 +71,9 @@ public class PlayerShell : MonoBehaviour
         // Any object tagged "Breakable" must carry a DoorBreak, or this throws.
         if (other.CompareTag("Breakable"))
         {
-            GameObject obj = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
+            GameObject hitEffect = Instantiate(HitEffectPrefab, new Vector3(Transform.position.x,Transform.position.y,-3),
                 Quaternion.identity);
-            obj.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Shield;
+            hitEffect.GetComponent<BulletHitHolder>().Hit = BulletHitHolder.HitType.Shield;
             other.GetComponent<DoorBreak>().Destruct();
             Destroy(gameObject);
             return;
