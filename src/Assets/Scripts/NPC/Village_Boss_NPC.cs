@@ -473,10 +473,10 @@ namespace Assets.Scripts.NPC
             {
                 UIController.Instance.UpdateBossHpIndicator();
                 CornRainObject.SetActive(false);
-                var objs = (DamageObjectHolder[]) FindObjectsOfType(typeof(DamageObjectHolder));
-                foreach (DamageObjectHolder obj in objs) 
+                var holders = (DamageObjectHolder[]) FindObjectsOfType(typeof(DamageObjectHolder));
+                foreach (DamageObjectHolder holder in holders) 
                 {
-                    if (obj.DestructionNeededOnLvlLoad) Destroy(obj.gameObject);
+                    if (holder.DestructionNeededOnLvlLoad) Destroy(holder.gameObject);
                 }
                 SetTransition(Transition.SawPlayer);
             }
@@ -635,18 +635,18 @@ namespace Assets.Scripts.NPC
         public IEnumerator ActivateShower()
         {
             AnimationSystem.AnimationState.SetAnimation(1, "01-Idle", true);
-            float tt = 0;
+            float bombTimer = 0;
             CornRainObject.SetActive(true);
             float t = 0;
             while (t < CornRainTime)
             {
                 yield return new WaitForEndOfFrame();
                 t += Time.deltaTime;
-                tt += Time.deltaTime;
-                if (tt > 1.466f)
+                bombTimer += Time.deltaTime;
+                if (bombTimer > 1.466f)
                 {
                     SoundEvent.Invoke("Bomb_", true, 1, 3);
-                    tt = 0;
+                    bombTimer = 0;
                 }
             }
             CornRainObject.SetActive(false);
