@@ -867,8 +867,8 @@ public class CharacterControl : MonoBehaviour {
         Debug.Log(_notGroundedTime);
         // Squash depth grows with air time: 0.05 per second, capped at 2s, so at most 0.1 of the
         // height.
-        float some = 0.05f * Mathf.Clamp(_notGroundedTime, 0, 2);
-        while (_transform.localScale.y > 1 - some) {
+        float squashDepth = 0.05f * Mathf.Clamp(_notGroundedTime, 0, 2);
+        while (_transform.localScale.y > 1 - squashDepth) {
             _transform.localScale = new Vector3(_transform.localScale.x, _transform.localScale.y - Time.deltaTime, 1);
             yield return new WaitForSeconds(Time.deltaTime);
         }
@@ -886,9 +886,9 @@ public class CharacterControl : MonoBehaviour {
     /// The tile shader receives the player's position each physics step.
     /// </summary>
     private void UpdatePositionForMaterial() {
-        Vector4 vector= transform.position;
+        Vector4 characterPos = transform.position;
 
-        TilesMaterial.SetVector("_CharacterPosition", vector);
+        TilesMaterial.SetVector("_CharacterPosition", characterPos);
     }
 
     public void RegisterEvent(CharacterEvent e) {
