@@ -79,14 +79,14 @@ namespace Assets.Scripts.CharacterControlling
         {
             Player.BouncingSomeone = true;
             var bounceTransform = npc.Object.transform;
-            var _initialSize = bounceTransform.localScale;
+            var initialSize = bounceTransform.localScale;
 
             var coefficient = 0f;
             while (coefficient < 1)
             {
                 coefficient += Time.deltaTime * 10f;
                 bounceTransform.localScale = new Vector3(bounceTransform.localScale.x,
-                    _initialSize.y * Mathf.Lerp(1f, 1.2f, coefficient), _initialSize.z);
+                    initialSize.y * Mathf.Lerp(1f, 1.2f, coefficient), initialSize.z);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -94,7 +94,7 @@ namespace Assets.Scripts.CharacterControlling
             {
                 coefficient -= Time.deltaTime * 10f;
                 bounceTransform.localScale = new Vector3(bounceTransform.localScale.x,
-                    _initialSize.y * Mathf.Lerp(0.9f, 1.2f, coefficient), _initialSize.z);
+                    initialSize.y * Mathf.Lerp(0.9f, 1.2f, coefficient), initialSize.z);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -102,13 +102,13 @@ namespace Assets.Scripts.CharacterControlling
             {
                 coefficient += Time.deltaTime * 10f;
                 bounceTransform.localScale = new Vector3(bounceTransform.localScale.x,
-                    _initialSize.y * Mathf.Lerp(0.9f, 1f, coefficient), _initialSize.z);
+                    initialSize.y * Mathf.Lerp(0.9f, 1f, coefficient), initialSize.z);
                 yield return new WaitForEndOfFrame();
             }
 
             // Resets all three axes to the starting scale. Clearing the flag then allows the next
             // bounce.
-            bounceTransform.localScale = _initialSize;
+            bounceTransform.localScale = initialSize;
             Player.BouncingSomeone = false;
         }
     }
