@@ -35,7 +35,7 @@ namespace Assets.Scripts.CharacterControlling
                 if (_character.Transform.lossyScale.x < 0f)
                 {
                     // Only the sign of x scale flips, so any non-unit scale is kept.
-                    Utils.SetGlobalScale(_character.Transform, new Vector3(0f - _character.Transform.lossyScale.x, _character.Transform.lossyScale.y, _character.Transform.lossyScale.z));
+                    Utils.SetGlobalScale(_character.Transform, new Vector3(-_character.Transform.lossyScale.x, _character.Transform.lossyScale.y, _character.Transform.lossyScale.z));
                 }
                 _character.Move(1f);
                 _character.AnimationSystem.state.GetCurrent(0).timeScale = 1f;
@@ -44,7 +44,7 @@ namespace Assets.Scripts.CharacterControlling
             {
                 if (_character.Transform.lossyScale.x > 0f)
                 {
-                    Utils.SetGlobalScale(_character.Transform, new Vector3(0f - _character.Transform.lossyScale.x, _character.Transform.lossyScale.y, _character.Transform.lossyScale.z));
+                    Utils.SetGlobalScale(_character.Transform, new Vector3(-_character.Transform.lossyScale.x, _character.Transform.lossyScale.y, _character.Transform.lossyScale.z));
                 }
                 _character.Move(-1f);
                 _character.AnimationSystem.state.GetCurrent(0).timeScale = 1f;
