@@ -59,9 +59,9 @@ public class DarkWoodBossFightZone : MonoBehaviour
             Camera.main.transform.SetParent(Animator.transform);
             SoundEvent.Invoke("In");
 
-            foreach (var platTo in PlatformToPositions)
+            foreach (var platform in PlatformToPositions)
             {
-                platTo.MoveTo();
+                platform.MoveTo();
             }
 
             foreach (var gameObj in GameObjectsToActivate)
