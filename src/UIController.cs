@@ -207,8 +207,8 @@ public class UIController : MonoBehaviour
             passed++;
         }
 
-        var dataObject = GameObject.FindGameObjectWithTag("Soul");
-        if (dataObject == null)
+        var remainingSoul = GameObject.FindGameObjectWithTag("Soul");
+        if (remainingSoul == null)
         {
             passed++;
         }
@@ -217,7 +217,7 @@ public class UIController : MonoBehaviour
         _winScreenHolder.EnemiesFallImage.sprite = allOk || InfoLoadManager.Instance.CurrentLevel == 10
                 ? _winScreenHolder.OkImage
                 : _winScreenHolder.NotOkImage;
-        _winScreenHolder.SoulsCollectedImage.sprite = dataObject == null || InfoLoadManager.Instance.CurrentLevel == 10
+        _winScreenHolder.SoulsCollectedImage.sprite = remainingSoul == null || InfoLoadManager.Instance.CurrentLevel == 10
                 ? _winScreenHolder.OkImage
                 : _winScreenHolder.NotOkImage;
         // Example: enemies all dead but one soul left gives passed 1, so two stars.
@@ -534,7 +534,7 @@ public class UIController : MonoBehaviour
             // Uses the fill from before this hit, placing particles at the edge the bar drains
             // from.
             shape.position = new Vector3(Mathf.Lerp(-12.1f, 3.7f, BossHpIndicatorImage.fillAmount), 0);
-            var test1 = instance.emission;
+            var emission = instance.emission;
 
             ParticleSystem.Burst[] bursts = new ParticleSystem.Burst[1];
 
@@ -545,7 +545,7 @@ public class UIController : MonoBehaviour
 
 
 
-            test1.SetBursts(bursts);
+            emission.SetBursts(bursts);
 
             Destroy(nextParticle, 3f);
             BossHpIndicatorImage.fillAmount = (_bossToUpdate.HitPoints + .0f) / _maximumBossHp;
