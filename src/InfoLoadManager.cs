@@ -273,23 +273,23 @@ public class InfoLoadManager : MonoBehaviour
         {
             OnLevelSwitchDelegate();
         }
-        string val;
+        string scene;
         // Either value -1 means the main menu; the chapter is left unchanged, so it still refers
         // to the last level.
         if (level == -1 || chapter == -1)
         {
             CurrentLevel = level;
-            val = MainMenu;
+            scene = MainMenu;
 
         }
         else
         {
             CurrentChapter = chapter;
             CurrentLevel = level;
-            val = GetLink(chapter, level);
+            scene = GetLink(chapter, level);
         }
 
-        if (val.Equals(MainMenu))
+        if (scene.Equals(MainMenu))
         {
             InMenu = true;
         }
@@ -302,7 +302,7 @@ public class InfoLoadManager : MonoBehaviour
         {
             // The menu loads synchronously, so the switched event fires after the new scene has
             // been requested.
-            SceneManager.LoadScene(val);
+            SceneManager.LoadScene(scene);
             Resources.UnloadUnusedAssets();
             GC.Collect();
             if (OnLevelSwitchedDelegate != null)
@@ -312,7 +312,7 @@ public class InfoLoadManager : MonoBehaviour
         }
         else
         {
-            StartCoroutine(LoadLevelAsync(val));
+            StartCoroutine(LoadLevelAsync(scene));
         }
     }
 
