@@ -88,8 +88,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 		{
 			_initialTransformsScale[i] = TransformsToIncrease[i].localScale;
 		}
-		Image[] imagesToSaturate = ImagesToSaturate;
-		foreach (Image image in imagesToSaturate)
+		foreach (Image image in ImagesToSaturate)
 		{
 			// Each image gets its own material instance so changing _Brightness highlights only
 			// this item, not every image sharing the shader; a later Init replaces the one before.
@@ -174,8 +173,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 			// Realtime waits keep the animation running when Time.timeScale is 0.
 			yield return new WaitForSecondsRealtime(0.02f);
 			t += 0.02f;
-			Image[] imagesToSaturate = ImagesToSaturate;
-			foreach (Image image in imagesToSaturate)
+			foreach (Image image in ImagesToSaturate)
 			{
 				image.material.SetFloat("_Brightness", Mathf.Lerp(1f, Brightness, t / switchSpeed));
 			}
@@ -192,8 +190,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 		// scales, hence the null and length checks.
 		if (ImagesToSaturate != null && ImagesToSaturate.Length != 0)
 		{
-			Image[] imagesToSaturate = ImagesToSaturate;
-			foreach (Image image in imagesToSaturate)
+			foreach (Image image in ImagesToSaturate)
 			{
 				if (image != null && image.material != null)
 				{
@@ -220,8 +217,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 		while (t < switchSpeed)
 		{
 			t += 0.02f;
-			Image[] imagesToSaturate = ImagesToSaturate;
-			foreach (Image image in imagesToSaturate)
+			foreach (Image image in ImagesToSaturate)
 			{
 				image.material.SetFloat("_Brightness", Mathf.Lerp(Brightness, 1f, t / switchSpeed));
 			}
