@@ -75,13 +75,13 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
 
     STETilemap Map;
 
-    Vector3 _smoothDamp0;
+    Vector3 _eventPanVelocity;
 
     float _smoothDamp1;
 
-    float _smoothDamp2;
+    float _sizeVelocity;
 
-    Vector2 _smoothDamp3;
+    Vector2 _followVelocity;
 
     float DampSpeed;
 
@@ -186,7 +186,7 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
             // arrival.
             while (Vector2.Distance(Transform.position, switcherAttachedTransform.position) > 1)
             {
-                Transform.position = Vector3.SmoothDamp(Transform.position, switcherAttachedTransform.position + Vector3.forward * Zoffset, ref _smoothDamp0, 0.75f);
+                Transform.position = Vector3.SmoothDamp(Transform.position, switcherAttachedTransform.position + Vector3.forward * Zoffset, ref _eventPanVelocity, 0.75f);
                 yield return new WaitForEndOfFrame();
             }
             float time = Time.time;
@@ -203,7 +203,7 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
             _isEventing = false;
             // Clears the follow damping and moves the follow target to where the camera is now, so
             // following resumes from here without a jump.
-            _smoothDamp3 = Vector3.zero;
+            _followVelocity = Vector3.zero;
             newCameraPos = Transform.position;
             // Waits as long again as the event itself took before the player box clamps the camera
             // again.
@@ -277,14 +277,14 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
         velocityFactor = Mathf.Clamp(FSMCharacterControl.Instance.Velocity.magnitude/1.5f + AdditionalSizeInfluence, 5f, MaxCameraSize);
         
         if (!AspectUpdateNeeded)
-        {Camera.orthographicSize = Mathf.SmoothDamp(Camera.orthographicSize, velocityFactor , ref _smoothDamp2, 0.5f);}
+        {Camera.orthographicSize = Mathf.SmoothDamp(Camera.orthographicSize, velocityFactor , ref _sizeVelocity, 0.5f);}
         minCameraX = Map.MinGridX * Map.CellSize.x + ExtentsMax().x + _mapTransform.position.x;
         maxCameraX = Map.MaxGridX * Map.CellSize.x - ExtentsMax().x + _mapTransform.position.x;
         minCameraY = Map.MinGridY * Map.CellSize.y + ExtentsMax().y + _mapTransform.position.y;
         maxCameraY = Map.MaxGridY * Map.CellSize.y - ExtentsMax().y + _mapTransform.position.y;
         // The target leads the player by its velocity. Vector2.SmoothDamp drops z, so z is set
         // again on the next line.
-        newCameraPos = Vector2.SmoothDamp(newCameraPos, PlayerTransform.position + FSMCharacterControl.Instance.Velocity, ref _smoothDamp3, 0.3f, MoveSpeedInDamp, Time.deltaTime);
+        newCameraPos = Vector2.SmoothDamp(newCameraPos, PlayerTransform.position + FSMCharacterControl.Instance.Velocity, ref _followVelocity, 0.3f, MoveSpeedInDamp, Time.deltaTime);
         newCameraPos.z = Zoffset;
 
 
