@@ -357,13 +357,13 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
         // The growth is additive, so repeated calls accumulate until StopAreaFollow sets the scale
         // back to 1.
         float extrascale = (futureSize - 6)*0.3f;
-        Background a = GetComponent<Background>();
-        if (a != null)
+        Background background = GetComponent<Background>();
+        if (background != null)
         {
-            a.LightFx.SetActive(false);
-            foreach (var i in a.Backgrounds)
+            background.LightFx.SetActive(false);
+            foreach (var layer in background.Backgrounds)
             {
-                i.localScale += new Vector3(extrascale, extrascale, extrascale);
+                layer.localScale += new Vector3(extrascale, extrascale, extrascale);
             }
         }
         Transform.position = middlePoint;
@@ -377,13 +377,13 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
         Vector3 middlePoint = (min + max) / 2;
         middlePoint += Vector3.forward * Zoffset;
         float extrascale = (futureSize - 6) * 0.3f;
-        Background a = GetComponent<Background>();
-        if (a != null)
+        Background background = GetComponent<Background>();
+        if (background != null)
         {
-            a.LightFx.SetActive(false);
-            foreach (var i in a.Backgrounds)
+            background.LightFx.SetActive(false);
+            foreach (var layer in background.Backgrounds)
             {
-                i.localScale += new Vector3(extrascale, extrascale, extrascale);
+                layer.localScale += new Vector3(extrascale, extrascale, extrascale);
             }
         }
         Transform.position = middlePoint;
@@ -394,15 +394,15 @@ public class CameraFollowSquare : MonoBehaviour, INotifyPropertyChanged
 
     public void StopAreaFollow()
     {
-        Background a = GetComponent<Background>();
+        Background background = GetComponent<Background>();
 
-        if (a != null)
+        if (background != null)
         {
-            a.LightFx.SetActive(true);
-            foreach (var i in a.Backgrounds)
+            background.LightFx.SetActive(true);
+            foreach (var layer in background.Backgrounds)
             {
                 // Scale is set back to 1, not reduced by the amount added earlier.
-                i.localScale = new Vector3(1f, 1f, 1f);
+                layer.localScale = new Vector3(1f, 1f, 1f);
             }
         }
         Camera.orthographicSize = MaxCameraSize;
