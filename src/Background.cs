@@ -163,14 +163,12 @@ public class Background : MonoBehaviour
 
   private Vector2 BoundsMin()
   {
-    Vector2 val = -Extents() / 2;
-    return val;
+    return -Extents() / 2;
   }
 
   private Vector2 BoundsMax()
   {
-    Vector2 val = Extents() / 2;
-    return val;
+    return Extents() / 2;
   }
     
   private Vector2 Extents()
