@@ -18,8 +18,8 @@ public class AdditionalParallaxPart : MonoBehaviour
 	public void Move()
 	{
 		// Z stays zero; SpeedMod (0.5, 0) follows half the camera's horizontal shift only.
-		Vector3 vector = new Vector3(AttachedTo.CameraDelta.x * SpeedMod.x, AttachedTo.CameraDelta.y * SpeedMod.y);
-		_transform.position += vector;
+		Vector3 shift = new Vector3(AttachedTo.CameraDelta.x * SpeedMod.x, AttachedTo.CameraDelta.y * SpeedMod.y);
+		_transform.position += shift;
 	}
 
 	private void OnBecameVisible()
