@@ -53,18 +53,18 @@ public class DifficultyAdjuster : MonoBehaviour
 		// Difficulties 0 and 2 hide hit points and move the souls display to x = -450.
 		if (InfoLoadManager.Instance.OurInfo.Difficulty == 0 || InfoLoadManager.Instance.OurInfo.Difficulty == 2)
 		{
-			UIController.Instance.HitPoints.SetActive(value: false);
+			UIController.Instance.HitPoints.SetActive(false);
 			UIController.Instance.Souls.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-450f, 0f, 0f);
 		}
 		if (InfoLoadManager.Instance.OurInfo.Difficulty == 2)
 		{
 			// Difficulty 2 removes every checkpoint tagged in the loaded level.
-			GameObject[] array = GameObject.FindGameObjectsWithTag("Checkpoint");
-			foreach (GameObject gameObject in array)
+			GameObject[] checkpoints = GameObject.FindGameObjectsWithTag("Checkpoint");
+			foreach (GameObject checkpoint in checkpoints)
 			{
-				if (gameObject != null)
+				if (checkpoint != null)
 				{
-					Object.Destroy(gameObject);
+					Object.Destroy(checkpoint);
 				}
 			}
 		}
