@@ -22,9 +22,9 @@ public class CheckpointHolder : MonoBehaviour
             AttachedSpineAnimation.AnimationState.SetAnimation(1, "Smoke", true).timeScale = 4;
             // Fires for any track's completion; track 0's activation switches to idle, once per
             // activation.
-            AttachedSpineAnimation.AnimationState.Complete += delegate (TrackEntry a)
+            AttachedSpineAnimation.AnimationState.Complete += delegate (TrackEntry entry)
             {
-                if (_activated && a.TrackIndex == 0)
+                if (_activated && entry.TrackIndex == 0)
                 {
                     AttachedSpineAnimation.AnimationState.SetAnimation(0, "03 - active_idle", true);
                     _activated = false;
@@ -49,7 +49,7 @@ public class CheckpointHolder : MonoBehaviour
         {
             _activated = true;
             // Guarded so the loop starts once, after activation completes.
-            AttachedSpineAnimation.AnimationState.SetAnimation(0, "01 - activation", false).Complete += delegate (TrackEntry a)
+            AttachedSpineAnimation.AnimationState.SetAnimation(0, "01 - activation", false).Complete += delegate (TrackEntry entry)
             {
                 if (_activated)
                 {
