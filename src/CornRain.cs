@@ -46,9 +46,9 @@ public class CornRain : MonoBehaviour
             float t = Random.value;
             t =  Mathf.Lerp(MinPosition.x, MaxPosition.x, t);
             
-            GameObject obj = Instantiate(CornPrefabs[corn], new Vector3(t, MinPosition.y,0f),
+            GameObject spawnedCorn = Instantiate(CornPrefabs[corn], new Vector3(t, MinPosition.y,0f),
                 Quaternion.identity);
-            obj.transform.Rotate(Vector3.forward, -90);
+            spawnedCorn.transform.Rotate(Vector3.forward, -90);
         }
     }
 }
