@@ -12,7 +12,7 @@ public class AdditionalParallaxPart : MonoBehaviour
 
 	private void Start()
 	{
-		_transform = base.transform;
+		_transform = transform;
 	}
 
 	public void Move()

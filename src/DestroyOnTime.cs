@@ -21,7 +21,7 @@ public class DestroyOnTime : MonoBehaviour
 		// Strictly greater, so a Lifetime of zero or less destroys the object on its first Update.
 		if (_timeAlive > Lifetime)
 		{
-			Object.Destroy(base.gameObject);
+			Object.Destroy(gameObject);
 		}
 	}
 }

@@ -15,13 +15,13 @@ public class DifficultyAdjuster : MonoBehaviour
 		if (Instance == null)
 		{
 			Instance = this;
-			Object.DontDestroyOnLoad(base.gameObject);
+			Object.DontDestroyOnLoad(gameObject);
 		}
 		else
 		{
 			// A second copy is destroyed before it subscribes, so the handler runs once per
 			// switch.
-			Object.Destroy(base.gameObject);
+			Object.Destroy(gameObject);
 			return;
 		}
 		StartCoroutine(Setup());

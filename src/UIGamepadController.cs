@@ -73,7 +73,7 @@ public class UIGamepadController : MonoBehaviour
 		else
 		{
 			// Later copies destroy themselves, so only the first instance handles input.
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 			return;
 		}
 		StartCoroutine(Init());

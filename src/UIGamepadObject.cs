@@ -111,7 +111,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 	public virtual void OnActive()
 	{
 		// StartCoroutine can't start on an inactive object, so the state is left unchanged there.
-		if (!_isActive && base.gameObject.activeInHierarchy)
+		if (!_isActive && gameObject.activeInHierarchy)
 		{
 			_isActive = true;
 			if (mainMenuObject)
@@ -128,7 +128,7 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 
 	public virtual void OnDeactive()
 	{
-		if (_isActive && base.gameObject.activeInHierarchy)
+		if (_isActive && gameObject.activeInHierarchy)
 		{
 			_isActive = false;
 			StopCoroutine("Activation");
@@ -138,14 +138,14 @@ public class UIGamepadObject : MonoBehaviour, IPointerEnterHandler, IEventSystem
 
 	public void OnUse()
 	{
-		if (!base.gameObject.activeInHierarchy)
+		if (!gameObject.activeInHierarchy)
 		{
 			return;
 		}
 		ToDo.Invoke();
 		if (isButtonObject)
 		{
-			base.gameObject.GetComponent<Image>().material.SetFloat("_Brightness", 1.4f);
+			gameObject.GetComponent<Image>().material.SetFloat("_Brightness", 1.4f);
 			UIGamepadController.Instance.ChangeRoadmap(12);
 		}
 		else if (LeadsToRoadmap >= 0 && !dontChangeRoadmap)
