@@ -98,11 +98,11 @@ namespace Assets.Scripts.CharacterControlling
         {
             // Launch speed is sqrt(2·h·g·k), with k from 1.5 to 5 by Strength: h 2, g 20, strength
             // 0 gives sqrt(120) about 10.95.
-            float launchSpeed = Mathf.Sqrt(2f * _character.JumpHeight * (0f - _character.Gravity) * Mathf.Lerp(1.5f, 5f, _character.MushroomToHandle.Strength));
+            float launchSpeed = Mathf.Sqrt(2f * _character.JumpHeight * -_character.Gravity * Mathf.Lerp(1.5f, 5f, _character.MushroomToHandle.Strength));
             float verticalSpeed = Mathf.Abs(launchSpeed * Mathf.Cos(_character.MushroomToHandle.Transform.rotation.eulerAngles.z * Mathf.Deg2Rad));
             // Rotation splits the speed: an upright mushroom gives all vertical and no horizontal
             // push, and tilting clockwise sends the hero right.
-            float horizontalSpeed = (0f - launchSpeed) * Mathf.Sin(_character.MushroomToHandle.Transform.rotation.eulerAngles.z * Mathf.Deg2Rad);
+            float horizontalSpeed = -launchSpeed * Mathf.Sin(_character.MushroomToHandle.Transform.rotation.eulerAngles.z * Mathf.Deg2Rad);
             // Only launches with more than 0.5 sideways speed use the mushroom air damping;
             // leaving always restores the initial value.
             if (horizontalSpeed > 0.5f || horizontalSpeed < -0.5f)
